@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// No behaviour yet; both Unity callbacks are empty.
+/// </summary>
+public class GUIViewer : MonoBehaviour
+{
+	void Start()
+	{
+       
+    }
+
+	void Update()
+	{
+       
+    }
+}
