@@ -616,13 +616,22 @@ public class CoreManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Action progress conditions lit on the platform (1..3): they grow with the platform's place
-    /// in the data, the later platforms asking more.
+    /// The action progress condition lit on the platform for the category (1..3), as the data gives it.
     /// </summary>
     public int GetActionCategoryCondition(string platformKey, ActionCategory category)
     {
-        int index = Mathf.Max(0, _platformKeys.IndexOf(platformKey));
-        return 1 + index * 2 / Mathf.Max(1, _platformKeys.Count - 1);
+        GDEPlatformData data = GetPlatformData(platformKey);
+        switch (category)
+        {
+            case ActionCategory.Attention:
+                return data.condition_attention;
+            case ActionCategory.Devastator:
+                return data.condition_devastator;
+            case ActionCategory.Criminal:
+                return data.condition_criminal;
+            default:
+                return 0;
+        }
     }
 
     /// <summary>

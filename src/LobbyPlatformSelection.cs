@@ -1189,6 +1189,7 @@ public class LobbyPlatformSelection : ScrollSelection
         // the platform.
         if (!region_key.Equals(current_region_key))
             SelectEntry(GetEntryIndexFromKey(region_key));
+        UpdateRegionTitle();
 
         ProcessPlatformSelection(e.DataKey);
     }
@@ -1204,6 +1205,7 @@ public class LobbyPlatformSelection : ScrollSelection
         // reselected. ProcessPlatformSelection skips the refresh if that key already matches
         // _selectedPlatformKey. An activation event is then sent for _selectedPlatformKey.
         SelectEntry(GetEntryIndexFromKey(e.RegionKey));
+        UpdateRegionTitle();
         ProcessPlatformSelection(CoreManager.Instance.CurrentPlatformKey);
 
         MasterAudio.PlaySoundAndForget ("Platform_Unlock_NewRegion");

@@ -46,6 +46,7 @@ namespace Tests
                 Assert.Contains("Price  \"<sprite=1> -0\"", screen);
                 Assert.Contains("region_downtown  sprite=Background region_downtown", screen);
                 Assert.Contains("plf_streamhub  sprite=Building plf_streamhub", screen);
+                Assert.Matches("Attention\\s+Condition\\s+Good\\s+1  sprite=Attention Good\\s+Devastator\\s+Condition\\s+Good\\s+1[^\\n]+\\s+2  sprite=Devastator Good\\s+Criminal", screen);
                 string ranking = play.Do("show " + Panel + "/Ranking");
                 Assert.Matches("My Slot\\s+Name  \"" + users[5] + "\"\\s+Rank\\s+Count  \"#6\"\\s+Score  \"<sprite=12> 2,000\"", ranking);
                 Assert.Matches("Top Slot\\s+Name  \"ann\"\\s+Rank\\s+Count  \"#1\"", ranking);
@@ -92,6 +93,8 @@ namespace Tests
                 string screen = play.Do("click " + Picker + "/Close Button", "wait 1", "show " + Panel);
                 Assert.Contains("Commission  \"Commission: 25%\"", screen);
                 Assert.Contains("plf_clipcast  sprite=Building plf_clipcast", screen);
+                Assert.Contains("3  sprite=Criminal Good", screen);
+                Assert.DoesNotContain("2  sprite=Devastator Good", screen);
                 Assert.DoesNotContain("New Icon", screen);
                 Assert.Contains("\"CurrentPlatformKey\": \"plf_clipcast\"", File.ReadAllText(Path.Combine(play.SaveFolder, "save.json")));
             }
@@ -148,6 +151,8 @@ namespace Tests
                 Assert.Contains("Contents  pos=(-1280, 0)", picker);
                 Assert.True(picker.IndexOf("Region Selected") > picker.IndexOf("Region_Harbor"));
                 Assert.DoesNotContain("Region Lock", picker);
+                Assert.Contains("Region Title region_harbor", picker);
+                Assert.Contains("Region Title region_downtown", play.Do("click " + Pages + "/Region_Downtown/Platforms/1", "wait 1", "show " + Picker + "/Selection/Region Title"));
                 Assert.Contains("\"Unlocked\": true", File.ReadAllText(Path.Combine(play.SaveFolder, "save.json")).Split("region_harbor")[1]);
             }
         }

@@ -1,8 +1,8 @@
 namespace GameDataEditor
 {
     /// <summary>
-    /// A row of the schema "Platform": a streaming platform: its viewers, commission, leaderboard
-    /// and the six progress rewards.
+    /// A row of the schema "Platform": a streaming platform: its viewers, commission, leaderboard,
+    /// the action conditions lit for each category and the six progress rewards.
     /// </summary>
     public class GDEPlatformData
     {
@@ -16,6 +16,9 @@ namespace GameDataEditor
         public int max_viewer;
         public string lb_name;
         public string lb_id_google;
+        public int condition_attention;
+        public int condition_devastator;
+        public int condition_criminal;
         public int reward_1_category;
         public int reward_1_threshold;
         public int reward_1_int;
