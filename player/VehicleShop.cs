@@ -9,8 +9,8 @@ namespace Player
 {
     /// <summary>
     /// The vehicle shop: its lobby menu (/Canvas/Lobby/Vehicle Shop), the base camp's vehicle shop
-    /// room with its world-space canvas (control panel, probability graph, weight texts), and the
-    /// prize box the room drops from the pool.
+    /// room with its world-space canvas (control panel, drawn vehicle, probability graph, weight
+    /// texts), and the prize box the room drops from the pool.
     /// </summary>
     public static class VehicleShop
     {
@@ -40,6 +40,9 @@ namespace Player
             label.LocalizeEvent.AddListener(shop.OnModifyLocalizationPurchase);
             Node.Inactive(Node.Button(panel, "Proceed Button", shop.FinalizePickProcess).gameObject);
             Node.Inactive(Node.Text(panel, "Busy Message").gameObject);
+            Node.Text(roomCanvas, "Drawn Vehicle/Name");
+            Node.Image(roomCanvas, "Drawn Vehicle/Icon");
+            Node.Inactive(roomCanvas.Find("Drawn Vehicle").gameObject);
 
             // The graph's points are indexed by Rarity (Common = 1): point 0 is the line's start,
             // point r the right end of rarity r's share.

@@ -198,12 +198,15 @@ public class CoreManager : MonoBehaviour
     //---------------------------------------------------------------------------------------------------
     /// <summary>
     /// Starts a game on the current platform (the Game Start Button): false when the region's
-    /// entrance fee can't be paid or a start, a return or a payout is running.
+    /// entrance fee can't be paid, the current vehicle is neither owned nor rented, or a start, a
+    /// return or a payout is running.
     /// </summary>
     public bool StartGame()
     {
         int fee = GetRegionData(CurrentRegionKey).entrance_fee;
-        if (IsGameStartProgress || IsReturnToLobbyProgress || IsRedeemProgress || StarCount < fee)
+        string vehicle = _data.CurrentVehicleKey;
+        bool usable = IsOwnedVehicle(vehicle) || vehicle == GetRentalShopVehicleKey(RentedSlotIndex);
+        if (IsGameStartProgress || IsReturnToLobbyProgress || IsRedeemProgress || StarCount < fee || !usable)
         {
             return false;
         }
@@ -466,10 +469,12 @@ public class CoreManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The vehicle becomes owned (and new, not seen yet); EvntLobbyAcquiredVehicle is queued.
+    /// The vehicle becomes owned (and new, not seen yet) and the current vehicle;
+    /// EvntLobbyAcquiredVehicle is queued.
     /// </summary>
     private void AcquireVehicle(string vehicleKey)
     {
+        _data.CurrentVehicleKey = vehicleKey;
         if (!IsOwnedVehicle(vehicleKey))
         {
             _data.OwnedVehicles.Add(vehicleKey);
@@ -1159,18 +1164,26 @@ public class CoreManager : MonoBehaviour
     /// </summary>
     public GDEVehicleData RandomPickForVehicleShop(bool free)
     {
-        int roll = UnityEngine.Random.Range(0, CalculateVehicleShopTotalWeight());
-        Rarity picked = Rarity.Common;
-        foreach (Rarity rarity in Enum.GetValues(typeof(Rarity)))
+        // While any vehicle is not yet owned, a rarity is drawn again until it gives one.
+        bool owned_all = _vehicleKeys.TrueForAll(IsOwnedVehicle);
+        Rarity picked;
+        List<string> keys;
+        do
         {
-            picked = rarity;
-            roll -= GetVehicleShopWeight(rarity);
-            if (roll < 0)
+            int roll = UnityEngine.Random.Range(0, CalculateVehicleShopTotalWeight());
+            picked = Rarity.Common;
+            foreach (Rarity rarity in Enum.GetValues(typeof(Rarity)))
             {
-                break;
+                picked = rarity;
+                roll -= GetVehicleShopWeight(rarity);
+                if (roll < 0)
+                {
+                    break;
+                }
             }
+            keys = _vehicleKeys.FindAll(k => new GDEVehicleData(k).rarity == (int)picked && (owned_all || !IsOwnedVehicle(k)));
         }
-        List<string> keys = _vehicleKeys.FindAll(k => new GDEVehicleData(k).rarity == (int)picked);
+        while (keys.Count == 0 && !owned_all);
         if (keys.Count == 0)
         {
             return null;

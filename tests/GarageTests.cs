@@ -119,7 +119,7 @@ namespace Tests
             }
         }
 
-        /// <summary>A swipe on a tile only scrolls; the tapped vehicle is the one a next start opens on.</summary>
+        /// <summary>A swipe on a tile only scrolls; the tapped vehicle is the one a next start opens on, and a locked one starts no game.</summary>
         [Fact]
         public void TheShownVehicleChangesOnlyByATapAndIsKeptForTheNextStart()
         {
@@ -137,6 +137,9 @@ namespace Tests
                 string shown = again.Do("wait 5", "show " + Info + "/Name", "show " + Vehicles + "[2]");
                 Assert.Contains("\"Rhino Van\"", shown);
                 Assert.Contains("Icon  sprite=Vehicle Icon 6\n  Rarity Badge  sprite=Badge Rare\n  Selected", shown);
+                again.Do("click /Canvas/Lobby/Main Menu/Panel/Menu Panel/Platform Button", "wait 1", "click /Canvas/Lobby/Platform Selection/Panel/Game Start Button", "wait 1");
+                Assert.Equal(Common.GamePhaseType.Lobby, CoreManager.Instance.Phase);
+                Assert.Equal(500, CoreManager.Instance.StarCount);
             }
         }
     }

@@ -149,6 +149,8 @@ namespace Tests
                 Named(play);
                 play.Do("click /Canvas/Lobby/Main Menu/Panel/Menu Panel/Platform Button", "wait 1");
                 CoreManager.Instance.SelectVehicle("veh_falcon_03");
+                CoreManager.Instance.UpdateStar(1200, true);
+                CoreManager.Instance.BuyCurrentVehicle();
                 string button = play.Do("click /Canvas/Lobby/Platform Selection/Panel/Game Start Button", "wait 1.5",
                     "click /Canvas/Tutorial/Panel", "wait 6", "click /Canvas/Tutorial/Panel", "wait 1", "show " + InGame + "/Skill Button");
                 Assert.Contains("sprite=Vehicle Skill Icon 0", button);

@@ -73,12 +73,30 @@ namespace Tests
                 Assert.Contains("Draw a vehicle for <sprite=0><size=+3><#1fa58f>300</color></size>?", ask);
                 play.Do("click /Canvas/Modal Panel/Panel/Yes Button", "wait 3", "click " + Panel + "/Proceed Button", "wait 4");
                 Assert.Equal(200, CoreManager.Instance.StarCount);
+                Assert.Equal(3, ((JArray)play.Saved()["OwnedVehicles"]).Count);
 
                 string poor = play.Do("click " + Panel + "/Purchase Button", "wait 0.5", "click /Canvas/Modal Panel/Panel/Yes Button",
                     "wait 0.5", "show /Canvas/Modal Panel", "show " + Panel);
                 Assert.Contains("Not enough stars.\\nGo to the shop?", poor);
                 Assert.Contains("Purchase Button  interactable", poor);
                 Assert.Equal(200, CoreManager.Instance.StarCount);
+            }
+        }
+
+        [Fact]
+        public void TheDrawnVehicleIsShownUntilProceedAndTheGarageThenShowsIt()
+        {
+            using (Play play = new Play())
+            {
+                play.Do(Start);
+                string drawn = play.Do(Draw[0], Draw[1], "show " + Room + "/Canvas/Drawn Vehicle");
+                string name = "Name  \"" + CoreManager.Instance.PickedVehicleData.name + "\"";
+                Assert.Contains(name, drawn);
+                Assert.Contains("Drawn Vehicle: inactive", play.Do("click " + Panel + "/Proceed Button", "wait 4", "show " + Room + "/Canvas/Drawn Vehicle"));
+
+                string garage = play.Do("click /Canvas/Lobby/Main Menu/Panel/Back Panel/Back Button", "wait 2", "show /Canvas/Lobby/Vehicle Information/Panel", "show /Canvas/Lobby/Garage/Panel/Vehicle Selection");
+                Assert.Contains(name, garage);
+                Assert.Matches("Icon  sprite=Vehicle Icon " + CoreManager.Instance.PickedVehicleData.icon_index + "\\s+Rarity Badge[^\\n]+\\s+Selected", garage);
             }
         }
 
