@@ -335,7 +335,7 @@ public class CoreManager : MonoBehaviour
         return true;
     }
 
-    private GDEInAppPurchaseData FindProduct(string productId)
+    public GDEInAppPurchaseData FindProduct(string productId)
     {
         List<string> keys;
         GDEDataManager.GetAllDataKeysBySchema("InAppPurchase", out keys);
@@ -648,22 +648,29 @@ public class CoreManager : MonoBehaviour
         GDEPlatformData data = GetCurrentPlatformData();
         info.TotalViewer += viewers;
         info.ViewerRecord = Mathf.Max(info.ViewerRecord, viewers);
-        object boxed = info;
-        for (int i = 1; i <= 6; i++)
-        {
-            string reward = "reward_" + i + "_";
-            int category = GetField<int>(data, reward + "category");
-            string achieved = "AchieveReward" + i;
-            if (category <= 0 || GetField<bool>(boxed, achieved) || info.TotalViewer < GetField<int>(data, reward + "threshold"))
-            {
-                continue;
-            }
-            typeof(PlatformInfo).GetField(achieved).SetValue(boxed, true);
-            GrantReward(category, GetField<int>(data, reward + "int"), GetField<string>(data, reward + "string"));
-        }
-        _data.Platforms[CurrentPlatformKey] = (PlatformInfo)boxed;
+        info.AchieveReward1 = ProgressReward(info.TotalViewer, info.AchieveReward1, data.reward_1_category, data.reward_1_threshold, data.reward_1_int, data.reward_1_string);
+        info.AchieveReward2 = ProgressReward(info.TotalViewer, info.AchieveReward2, data.reward_2_category, data.reward_2_threshold, data.reward_2_int, data.reward_2_string);
+        info.AchieveReward3 = ProgressReward(info.TotalViewer, info.AchieveReward3, data.reward_3_category, data.reward_3_threshold, data.reward_3_int, data.reward_3_string);
+        info.AchieveReward4 = ProgressReward(info.TotalViewer, info.AchieveReward4, data.reward_4_category, data.reward_4_threshold, data.reward_4_int, data.reward_4_string);
+        info.AchieveReward5 = ProgressReward(info.TotalViewer, info.AchieveReward5, data.reward_5_category, data.reward_5_threshold, data.reward_5_int, data.reward_5_string);
+        info.AchieveReward6 = ProgressReward(info.TotalViewer, info.AchieveReward6, data.reward_6_category, data.reward_6_threshold, data.reward_6_int, data.reward_6_string);
+        _data.Platforms[CurrentPlatformKey] = info;
         ProgressDelivery();
         SaveData();
+    }
+
+    /// <summary>
+    /// A platform reward not achieved yet is granted once the platform's total viewers reach its
+    /// threshold; whether it is achieved now.
+    /// </summary>
+    private bool ProgressReward(int totalViewer, bool achieved, int category, int threshold, int count, string key)
+    {
+        if (category <= 0 || achieved || totalViewer < threshold)
+        {
+            return achieved;
+        }
+        GrantReward(category, count, key);
+        return true;
     }
 
     /// <summary>
@@ -726,11 +733,9 @@ public class CoreManager : MonoBehaviour
         _data.Regions[regionKey] = info;
         GDERegionData data = GetRegionData(regionKey);
         UnlockPlatform(data.platform_id_1);
-        for (int i = 1; i <= 3; i++)
-        {
-            string reward = "reward_" + i + "_";
-            GrantReward(GetField<int>(data, reward + "category"), GetField<int>(data, reward + "int"), GetField<string>(data, reward + "string"));
-        }
+        GrantReward(data.reward_1_category, data.reward_1_int, data.reward_1_string);
+        GrantReward(data.reward_2_category, data.reward_2_int, data.reward_2_string);
+        GrantReward(data.reward_3_category, data.reward_3_int, data.reward_3_string);
     }
 
     /// <summary>
@@ -741,24 +746,17 @@ public class CoreManager : MonoBehaviour
     {
         foreach (string key in _regionKeys)
         {
-            object boxed = _data.Regions[key];
-            if (((RegionInfo)boxed).Unlocked)
+            RegionInfo info = _data.Regions[key];
+            if (info.Unlocked)
             {
                 continue;
             }
             GDERegionData data = GetRegionData(key);
-            bool all = true;
-            for (int i = 1; i <= 3; i++)
-            {
-                string condition = "unlock_condition" + i;
-                int category = GetField<int>(data, condition);
-                int target = GetField<int>(data, condition + "_int_1");
-                bool met = category <= 0 || GameLogicUtility.CalculateRegionUnlockConditionCount(category, target, GetField<string>(data, condition + "_string_1")) >= target;
-                typeof(RegionInfo).GetField("AchieveCondition" + i).SetValue(boxed, met);
-                all &= met;
-            }
-            _data.Regions[key] = (RegionInfo)boxed;
-            if (all)
+            info.AchieveCondition1 = IsConditionMet(data.unlock_condition1, data.unlock_condition1_int_1, data.unlock_condition1_string_1);
+            info.AchieveCondition2 = IsConditionMet(data.unlock_condition2, data.unlock_condition2_int_1, data.unlock_condition2_string_1);
+            info.AchieveCondition3 = IsConditionMet(data.unlock_condition3, data.unlock_condition3_int_1, data.unlock_condition3_string_1);
+            _data.Regions[key] = info;
+            if (info.AchieveCondition1 && info.AchieveCondition2 && info.AchieveCondition3)
             {
                 UnlockRegion(key);
                 EvntLobbyRegionActivationResult e = EventManager.Instance.GetEvent<EvntLobbyRegionActivationResult>();
@@ -768,9 +766,9 @@ public class CoreManager : MonoBehaviour
         }
     }
 
-    private static T GetField<T>(object target, string name)
+    private static bool IsConditionMet(int category, int target, string key)
     {
-        return (T)target.GetType().GetField(name).GetValue(target);
+        return category <= 0 || GameLogicUtility.CalculateRegionUnlockConditionCount(category, target, key) >= target;
     }
 
     /// <summary>
@@ -1250,18 +1248,26 @@ public class CoreManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// A completed achievement, reported to the platform; the outcome is ignored.
+    /// </summary>
     public void CompleteAchievement(string achievementId)
     {
-        Debug.Log("Achievement completed: " + achievementId);
+        Social.ReportProgress(achievementId, 100.0, (bool success) => {
+            // Nothing to do.
+        });
     }
 
     public void LoadAchievements()
     {
-        Debug.Log("Achievements loaded for " + UserName);
+        Social.LoadAchievements(achievements => Debug.Log("Achievements loaded: " + achievements.Length));
     }
 
+    /// <summary>
+    /// An analytics event sent to AdBrix when a new player registers a name.
+    /// </summary>
     public void SendAdBrixNewUserSession(string sessionName)
     {
-        Debug.Log("AdBrix: " + sessionName + " " + UUID);
+        AdBrix.Analytics.FirstTimeExperience(sessionName);
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: Social and UnityEngine.SocialPlatforms, the platform's sign-in and
-// leaderboards. There is no platform here: the local user is not signed in, signing in answers
-// false and reporting a score reports failure.
+// leaderboards and achievements. There is no platform here: the local user is not signed in,
+// signing in answers false, reporting a score or an achievement's progress reports failure and no
+// achievements load.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -10,6 +11,10 @@ namespace UnityEngine.SocialPlatforms
     {
         bool authenticated { get; }
         void Authenticate(Action<bool> callback);
+    }
+
+    public interface IAchievement
+    {
     }
 }
 
@@ -40,6 +45,16 @@ namespace UnityEngine
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
             callback(false);
+        }
+
+        public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
+        {
+            callback(false);
+        }
+
+        public static void LoadAchievements(Action<IAchievement[]> callback)
+        {
+            callback(new IAchievement[0]);
         }
     }
 }
