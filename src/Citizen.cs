@@ -21,7 +21,7 @@ public abstract class Citizen : ObjectPoolEntry
     private int _health = 0;
     private float _deadTimeElapsed = 0.0f;
 
-    private static int s_lastIdentifier = 0;
+    private static int _lastIdentifier = 0;
 
     public int Health
     {
@@ -69,7 +69,7 @@ public abstract class Citizen : ObjectPoolEntry
     {
         base.OnUsed(parent);
 
-        Identifier = ++s_lastIdentifier;
+        Identifier = ++_lastIdentifier;
         _health = MaxHealth;
         _alive = true;
         _deadTimeElapsed = 0.0f;

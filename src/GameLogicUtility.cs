@@ -6,7 +6,7 @@ using UnityEngine;
 
 /// <summary>
 /// The game's rules that several scripts share: conversions of the data's ints, reward icons and
-/// names, ability texts and crash damage.
+/// names, ability texts and crash damage; and finding a panel's objects.
 /// </summary>
 public static class GameLogicUtility
 {
@@ -210,5 +210,17 @@ public static class GameLogicUtility
             }
         }
         return count;
+    }
+
+    //---------------------------------------------------------------------------------------------------
+    // Scene
+    //---------------------------------------------------------------------------------------------------
+    /// <summary>
+    /// The object at path under parent, or null.
+    /// </summary>
+    public static GameObject FindObject(Transform parent, string path)
+    {
+        Transform tr = parent.Find(path);
+        return (tr != null) ? tr.gameObject : null;
     }
 }

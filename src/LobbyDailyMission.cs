@@ -19,10 +19,10 @@ public class LobbyDailyMission : MonoBehaviour
 
     private void Awake()
     {
-        _panel      = FindObject("Panel");
-        _background = FindObject("Background");
-        _complete   = FindObject("Panel/Complete");
-        _none       = FindObject("Panel/None");
+        _panel      = GameLogicUtility.FindObject(transform, "Panel");
+        _background = GameLogicUtility.FindObject(transform, "Background");
+        _complete   = GameLogicUtility.FindObject(transform, "Panel/Complete");
+        _none       = GameLogicUtility.FindObject(transform, "Panel/None");
 
         Transform tr = transform.Find("Panel/Mission");
         _txtMission = (tr != null) ? tr.GetComponent<TextMeshProUGUI>() : null;
@@ -33,12 +33,6 @@ public class LobbyDailyMission : MonoBehaviour
         {
             close_button.onClick.AddListener(HidePanel);
         }
-    }
-
-    private GameObject FindObject(string path)
-    {
-        Transform tr = transform.Find(path);
-        return (tr != null) ? tr.gameObject : null;
     }
 
     //---------------------------------------------------------------------------------------------------

@@ -30,10 +30,10 @@ public class LobbyOption : MonoBehaviour
 
     private void Awake()
     {
-        _panel         = FindObject("Panel");
-        _background    = FindObject("Background");
-        _touchCheck    = FindObject("Panel/Control/Touch/Check");
-        _joystickCheck = FindObject("Panel/Control/Joystick/Check");
+        _panel         = GameLogicUtility.FindObject(transform, "Panel");
+        _background    = GameLogicUtility.FindObject(transform, "Background");
+        _touchCheck    = GameLogicUtility.FindObject(transform, "Panel/Control/Touch/Check");
+        _joystickCheck = GameLogicUtility.FindObject(transform, "Panel/Control/Joystick/Check");
 
         Transform tr = transform.Find("Panel/Sound/BGM/Icon");
         _imgBGM = (tr != null) ? tr.GetComponent<Image>() : null;
@@ -49,12 +49,6 @@ public class LobbyOption : MonoBehaviour
         AddClick("Panel/Control/Touch", delegate { SelectControl(1); });
         AddClick("Panel/Control/Joystick", delegate { SelectControl(2); });
         AddClick("Panel/Close Button", HidePanel);
-    }
-
-    private GameObject FindObject(string path)
-    {
-        Transform tr = transform.Find(path);
-        return (tr != null) ? tr.gameObject : null;
     }
 
     private void AddClick(string path, UnityAction onClick)

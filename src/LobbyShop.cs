@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using GameDataEditor;
 using I2.Loc;
 using UnityEngine;
@@ -28,9 +27,9 @@ public class LobbyShop : MonoBehaviour
 
     private void Awake()
     {
-        _panel      = FindObject("Panel");
-        _background = FindObject("Background");
-        _waiting    = FindObject("Panel/Waiting");
+        _panel      = GameLogicUtility.FindObject(transform, "Panel");
+        _background = GameLogicUtility.FindObject(transform, "Background");
+        _waiting    = GameLogicUtility.FindObject(transform, "Panel/Waiting");
 
         _starTab = FindButton("Panel/Tabs/Star", delegate { ShowTab(1); });
         _likeTab = FindButton("Panel/Tabs/Like", delegate { ShowTab(2); });
@@ -45,12 +44,6 @@ public class LobbyShop : MonoBehaviour
         _modal = FindObjectOfType(typeof(GUIModalDialogue)) as GUIModalDialogue;
 
         EventManager.Instance.AddListener<EvntInputSelectShopProduct>(OnEvent);
-    }
-
-    private GameObject FindObject(string path)
-    {
-        Transform tr = transform.Find(path);
-        return (tr != null) ? tr.gameObject : null;
     }
 
     private Button FindButton(string path, UnityEngine.Events.UnityAction onClick)
@@ -107,23 +100,6 @@ public class LobbyShop : MonoBehaviour
         }
     }
 
-    private static GDEInAppPurchaseData FindProduct(string product_id)
-    {
-        List<string> keys;
-        if (GDEDataManager.GetAllDataKeysBySchema("InAppPurchase", out keys))
-        {
-            for (int i = 0; i < keys.Count; ++i)
-            {
-                GDEInAppPurchaseData data = new GDEInAppPurchaseData(keys[i]);
-                if (data.id == product_id)
-                {
-                    return data;
-                }
-            }
-        }
-        return null;
-    }
-
     private void OnPurchaseDone(bool paid)
     {
         IAPInProgress = false;
@@ -155,7 +131,7 @@ public class LobbyShop : MonoBehaviour
             return;
         }
 
-        GDEInAppPurchaseData data = FindProduct(e.ProductID);
+        GDEInAppPurchaseData data = CoreManager.Instance.FindProduct(e.ProductID);
         if (data == null)
         {
             return;

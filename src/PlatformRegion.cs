@@ -45,7 +45,7 @@ public class PlatformRegion : SelectionEntry
 
             int index = i;
             _platforms[i] = tr.gameObject;
-            _platformLocks[i] = FindObject(tr, "Lock");
+            _platformLocks[i] = GameLogicUtility.FindObject(tr, "Lock");
             Transform tr_icon = tr.Find("Icon");
             _platformIcons[i] = (tr_icon != null) ? tr_icon.GetComponent<Image>() : null;
 
@@ -63,18 +63,12 @@ public class PlatformRegion : SelectionEntry
             info_button.onClick.AddListener(SendRegionInfoEvent);
         }
 
-        _lock = FindObject(transform, "Lock");
-        _selected = FindObject(transform, "Selected");
+        _lock = GameLogicUtility.FindObject(transform, "Lock");
+        _selected = GameLogicUtility.FindObject(transform, "Selected");
         if (_selected != null)
         {
             _selected.SetActive(false);
         }
-    }
-
-    private static GameObject FindObject(Transform parent, string path)
-    {
-        Transform tr = parent.Find(path);
-        return (tr != null) ? tr.gameObject : null;
     }
 
     //---------------------------------------------------------------------------------------------------
