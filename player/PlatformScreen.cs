@@ -1,6 +1,5 @@
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -148,32 +147,6 @@ namespace Player
             typeof(PlatformRegion).GetField("_titleSprite", BindingFlags.NonPublic | BindingFlags.Instance)
                 .SetValue(prefab.GetComponent<PlatformRegion>(), Node.Sprite("Region Title " + region));
             return prefab;
-        }
-    }
-
-    /// <summary>
-    /// Stands in for the scene's EventTrigger: sends a drag's begin, steps and end on its object
-    /// to the listeners set in the scene.
-    /// </summary>
-    public class DragTrigger : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
-    {
-        public UnityEvent Begin = new UnityEvent();
-        public UnityAction<Vector2> Drag;
-        public UnityEvent End = new UnityEvent();
-
-        public void OnBeginDrag(PointerEventData eventData)
-        {
-            Begin.Invoke();
-        }
-
-        public void OnDrag(PointerEventData eventData)
-        {
-            if (Drag != null) Drag(eventData.position);
-        }
-
-        public void OnEndDrag(PointerEventData eventData)
-        {
-            End.Invoke();
         }
     }
 }

@@ -303,10 +303,8 @@ namespace StandIn
             if (w is WaitForEndOfFrame) return endOfFrame;
             if (endOfFrame || Time.frameCount <= co.YieldFrame) return false;
             if (w is WaitForSeconds) return Time.time >= co.ResumeTime - 0.0001f;
-            if (w is WaitForSecondsRealtime) return Time.realtimeSinceStartup >= co.ResumeTime - 0.0001f;
             if (w is Coroutine) return ((Coroutine)w).Done;
             if (w is AsyncOperation) ((AsyncOperation)w).Complete();
-            if (w is CustomYieldInstruction) return !((CustomYieldInstruction)w).keepWaiting;
             return true;
         }
 
@@ -341,7 +339,6 @@ namespace StandIn
                 co.Waiting = cur;
                 co.YieldFrame = Time.frameCount;
                 if (cur is WaitForSeconds) co.ResumeTime = Time.time + ((WaitForSeconds)cur).Seconds;
-                if (cur is WaitForSecondsRealtime) co.ResumeTime = Time.realtimeSinceStartup + ((WaitForSecondsRealtime)cur).Seconds;
                 return;
             }
         }
@@ -422,7 +419,7 @@ namespace StandIn
                 bool engineType = t.Assembly == typeof(Engine).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    bool serialized = (f.IsPublic && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField), true);
+                    bool serialized = (f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute), false)) || f.IsDefined(typeof(SerializeField), true);
                     if (!engineType && !serialized) continue;
                     f.SetValue(to, CopyValue(f.GetValue(from), map, 0));
                 }

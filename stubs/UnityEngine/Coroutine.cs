@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine: Coroutine and the yield instructions (WaitForSeconds in scaled
-// time, WaitForSecondsRealtime, WaitForEndOfFrame, WaitUntil, WaitWhile, AsyncOperation);
-// StandIn.Engine runs them.
-using System;
+// time, WaitForEndOfFrame, AsyncOperation); StandIn.Engine runs them.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -58,41 +56,4 @@ namespace UnityEngine
     public sealed class WaitForEndOfFrame : YieldInstruction
     {
     }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current
-        {
-            get { return null; }
-        }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public void Reset()
-        {
-        }
-    }
-
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        internal readonly float Seconds;
-        readonly float _until;
-
-        public WaitForSecondsRealtime(float seconds)
-        {
-            Seconds = seconds;
-            _until = Time.realtimeSinceStartup + seconds;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return Time.realtimeSinceStartup < _until; }
-        }
-    }
-
 }

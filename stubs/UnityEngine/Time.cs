@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public static float timeScale = 1f;
         public static float time { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static int frameCount { get; private set; }
@@ -16,13 +15,12 @@ namespace UnityEngine
             unscaledDeltaTime = StandIn.Engine.FrameTime;
             deltaTime = StandIn.Engine.FrameTime * timeScale;
             time += deltaTime;
-            realtimeSinceStartup += unscaledDeltaTime;
         }
 
         internal static void Reset()
         {
             timeScale = 1f;
-            time = realtimeSinceStartup = deltaTime = unscaledDeltaTime = 0f;
+            time = deltaTime = unscaledDeltaTime = 0f;
             frameCount = 0;
         }
     }
