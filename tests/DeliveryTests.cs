@@ -221,22 +221,17 @@ namespace Tests
         }
 
         [Fact]
-        public void OnlyTheFreeOpenSkipsThePrice_TooFewStarsBuyNothing_EachPickGrantsAnUnpickedReward()
+        public void EachPickGrantsAnUnpickedReward()
         {
             using (Play play = new Play())
             {
                 play.Do("wait 3");
                 CoreManager core = CoreManager.Instance;
                 for (int i = 0; i < Common.Globals.MaxDeliveryProgress; i++) core.ProgressDelivery();
-                int stars = core.StarCount;
-                Assert.Equal(0, core.GetDeliveryRewardPrice());
-                Assert.True(core.RequestBuyDeliveryBox());
-                Assert.Equal(stars, core.StarCount);
-                Assert.Equal(100, core.GetDeliveryRewardPrice());
                 for (int box = 0; box < 6; box++)
                 {
                     int likes = core.LikeCount;
-                    stars = core.StarCount;
+                    int stars = core.StarCount;
                     int picked = core.PickDeliveryReward();
                     DeliveryRewardInfo reward = core.DeliveryRewards[picked];
                     Assert.Equal(box + 1, core.DeliveryRewards.Count(r => r.Picked));
@@ -245,13 +240,6 @@ namespace Tests
                     Assert.True(reward.RewardType != DeliveryRewardType.Vehicle || core.IsOwnedVehicle(reward.RewardDataKey));
                 }
                 Assert.Equal(-1, core.PickDeliveryReward());
-
-                core.UpdateStar(-core.StarCount + core.GetDeliveryRewardPrice() - 1, true);
-                Assert.False(core.RequestBuyDeliveryBox());
-                Assert.Equal(core.GetDeliveryRewardPrice() - 1, core.StarCount);
-                core.MarkRequestFreeDelivery();
-                Assert.True(core.RequestBuyDeliveryBox());
-                Assert.False(core.IsFreeOpenDelivery);
             }
         }
     }

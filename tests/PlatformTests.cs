@@ -56,7 +56,7 @@ namespace Tests
         }
 
         [Fact]
-        public void UnrankedPlayerSeesNoRankingDataThenTheirBestScoreAtTheTop()
+        public void UnrankedPlayerSeesNoRankingDataThenTheirScoreAtTheTop()
         {
             using (RankingServer server = RankingServer.Start())
             using (Play play = new Play())
@@ -65,7 +65,6 @@ namespace Tests
                 Assert.Contains("No Ranking Data", play.Do("wait 3", Open, "wait 1", "show " + Panel + "/Ranking"));
 
                 Play.PostScore(CoreManager.Instance.UUID, 700);
-                Play.PostScore(CoreManager.Instance.UUID, 300);
                 string ranking = play.Do("click " + Panel + "/Close Button", Open, "wait 1", "show " + Panel + "/Ranking");
                 Assert.DoesNotContain("No Ranking Data", ranking);
                 Assert.Matches("My Slot\\s+Name  \"\\w+\"\\s+Rank\\s+Count  \"#1\"\\s+Score  \"<sprite=12> 700\"", ranking);

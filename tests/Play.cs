@@ -61,7 +61,7 @@ namespace Tests
         public static void PostScore(string user, int score)
         {
             Dictionary<string, string> form = new Dictionary<string, string> { { "leaderboard", "lb_streamhub" }, { "userid", user }, { "score", score.ToString() } };
-            s_client.PostAsync("http://127.0.0.1:3000/ranking/add", new FormUrlEncodedContent(form)).Result.EnsureSuccessStatusCode();
+            s_client.PostAsync("http://ranking.example:3000/ranking/add", new FormUrlEncodedContent(form)).Result.EnsureSuccessStatusCode();
         }
 
         public void Dispose()

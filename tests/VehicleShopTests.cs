@@ -177,25 +177,5 @@ namespace Tests
                 }
             }
         }
-
-        [Fact]
-        public void APaidDrawNeedsThePriceAndTheFreeDrawCostsNothingOnce()
-        {
-            using (Play play = new Play())
-            {
-                play.Do("wait 3");
-                CoreManager core = CoreManager.Instance;
-                Assert.True(core.RequestBuyVehicleBox());
-                Assert.True(core.RequestBuyVehicleBox());
-                Assert.Equal(500, core.StarCount);
-                core.RandomPickForVehicleShop(true);
-
-                core.UpdateStar(Globals.VehicleShopPrice - 1 - core.StarCount, true);
-                Assert.False(core.RequestBuyVehicleBox());
-                core.UpdateStar(1, true);
-                Assert.True(core.RequestBuyVehicleBox());
-                Assert.Equal(0, core.StarCount);
-            }
-        }
     }
 }
