@@ -1275,9 +1275,7 @@ public class CoreManager : MonoBehaviour
     /// </summary>
     public void CompleteAchievement(string achievementId)
     {
-        Social.ReportProgress(achievementId, 100.0, (bool success) => {
-            // Nothing to do.
-        });
+        Social.ReportProgress(achievementId, 100.0, success => { });
     }
 
     public void LoadAchievements()
