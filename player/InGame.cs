@@ -25,6 +25,7 @@ namespace Player
             FirstGameOver(ingame);
             Node.Image(canvas, "Tutorial/Panel/Tutorial_Ingame_Steering", "Tutorial_Ingame_Steering");
             Node.Image(canvas, "Tutorial/Panel/Tutorial_Ingame_Skill", "Tutorial_Ingame_Skill");
+            Node.Image(canvas, "Tutorial/Panel/Tutorial_Ingame_UI", "Tutorial_Ingame_UI");
             Input(canvas);
             Canvas3D();
             World();

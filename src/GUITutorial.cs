@@ -6,7 +6,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The tutorial overlay (/Canvas/Tutorial). ShowTutorial waits the delay, then shows "Panel" with
 /// its page for the type (the child of Panel named after the type), pausing the game when asked,
-/// until the player taps the panel; the behaviour is then marked done in CoreManager.
+/// until the player taps the panel; the behaviour is then marked done in CoreManager. The in-game
+/// UI tutorial follows the steering one.
 /// </summary>
 public class GUITutorial : MonoBehaviour
 {
@@ -115,5 +116,11 @@ public class GUITutorial : MonoBehaviour
 
         _inProgress = false;
         CoreManager.Instance.CompleteUserBehaviour(_currentType);
+
+        UserBehaviourCheckType next = UserBehaviourCheckType.Tutorial_Ingame_UI;
+        if (_currentType == UserBehaviourCheckType.Tutorial_Ingame_Steering && !CoreManager.Instance.IsDoneUserBehaviour(next))
+        {
+            ShowTutorial(next, false, 0f);
+        }
     }
 }

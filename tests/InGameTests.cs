@@ -75,8 +75,10 @@ namespace Tests
                 Assert.DoesNotContain("Skill Button", screen);
                 Assert.DoesNotContain("Main Menu", screen);
                 Assert.Contains("Going live in <size=+15><color=#e98c22>4", screen);
+                Assert.Contains("Tutorial_Ingame_UI", play.Do("click /Canvas/Tutorial/Panel", "show /Canvas/Tutorial"));
                 Assert.Contains("Live", play.Do("click /Canvas/Tutorial/Panel", "wait 6.5", "show " + InGame + "/Start Message"));
                 Assert.True(GameManager.Instance.IsPlaying);
+                Assert.Contains((int)Common.UserBehaviourCheckType.Tutorial_Ingame_UI, play.Saved()["DoneBehaviours"].ToObject<int[]>());
             }
         }
 
