@@ -1202,6 +1202,20 @@ public class CoreManager : MonoBehaviour
         return _data.DailyMission;
     }
 
+    /// <summary>
+    /// The category reached its top level in a game: today's mission of the category (its
+    /// number less one) is complete. Saved once.
+    /// </summary>
+    public void CompleteDailyMission(ActionCategory category)
+    {
+        DailyMissionInfo info = GetDailyMissionInfo();
+        if (info.Category == (int)category + 1 && !info.Complete)
+        {
+            _data.DailyMission.Complete = true;
+            SaveData();
+        }
+    }
+
     //---------------------------------------------------------------------------------------------------
     // Options
     //---------------------------------------------------------------------------------------------------

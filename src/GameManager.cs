@@ -23,7 +23,7 @@ public class GameManager : MonoBehaviour
     public int ActionLevelUpReward = 10;            // stars, times the new level
     public int SkillKillReward = 10;                // stars for a kill while the skill is active
     public float EffectDuration = 2.0f;             // seconds before an effect goes back to the pool
-    public int MaxCrimeLevel = 6;
+    public int MaxActionLevel = 6;                  // the top level of each action category
     public float RevivalInvincibleDuration = 3.0f;  // no damage for this long after a revival
     public float SkillRegeneration = 0.05f;         // skill uses a second, before Vehicle_Skill_Regeneration
 
@@ -80,7 +80,7 @@ public class GameManager : MonoBehaviour
     public int StarIncomeMapItem { get { return _starIncomeMapItem; } }
     public int StarIncomeViewer { get { return _starIncomeViewer; } }
     public int StarIncomeSkill { get { return _starIncomeSkill; } }
-    public int CrimeLevel { get { return Mathf.Min(MaxCrimeLevel, GetActionLevel(ActionCategory.Criminal)); } }
+    public int CrimeLevel { get { return Mathf.Min(MaxActionLevel, GetActionLevel(ActionCategory.Criminal)); } }
 
     private void Start()
     {
@@ -295,6 +295,7 @@ public class GameManager : MonoBehaviour
     /// <summary>
     /// Points of an action category, raised by AP_Positive_Increment (%). Each new level pays
     /// ActionLevelUpReward times the level in stars, raised by AP_LevelUp_Reward_Increment (%).
+    /// Reaching MaxActionLevel completes today's mission of the category.
     /// </summary>
     private void AddActionPoint(ActionCategory category, float points)
     {
@@ -314,6 +315,10 @@ public class GameManager : MonoBehaviour
         {
             _starIncomeActionProgress += reward;
             SendMoneyEvent(MoneyType.Star, reward, GetVehiclePosition());
+        }
+        if (before < MaxActionLevel && GetActionLevel(category) >= MaxActionLevel)
+        {
+            core.CompleteDailyMission(category);
         }
     }
 

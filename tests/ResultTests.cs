@@ -142,6 +142,22 @@ namespace Tests
         }
 
         [Fact]
+        public void TheTopLevelOfTodaysMissionsCategoryCompletesItAndTheLobbyShowsIt()
+        {
+            using (RankingServer.Start())
+            using (Play play = Returning(save => { save["MissionDate"] = DateTime.Now.ToString("yyyy-MM-dd"); save["DailyMission"] = new JObject { ["Category"] = 1 }; }))
+            {
+                GameManager.Instance.ActionPointsPerLevel = 0.1f;  // the viewer item's one Attention point reaches the top level
+                play.Do(Game(20f, "wait 8", "touch /Player Vehicle /City/map_item_viewer_3"));
+                Assert.True((bool)play.Saved()["DailyMission"]["Complete"]);
+                string lobby = play.Do("wait 6", "click " + R + "/Panel/Result/Next Button", "wait 1", "click " + Reward + "/Return Button", "wait 3",
+                    "click /Canvas/Lobby/Main Menu/Panel/Money Panel/Daily Mission", "show /Canvas/Lobby");
+                Assert.Matches("Daily Mission  interactable\\s+Notification", lobby);
+                Assert.Matches("Mission  \"Reach the top Attention level in a stream\"\\s+Complete", lobby);
+            }
+        }
+
+        [Fact]
         public void OlderResultWindowPaysAndShowsTheGameThroughItsStartProcess()
         {
             using (RankingServer.Start())
