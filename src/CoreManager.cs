@@ -152,6 +152,11 @@ public class CoreManager : MonoBehaviour
         if (File.Exists(SaveFilePath))
         {
             _data = JsonConvert.DeserializeObject<UserSaveData>(File.ReadAllText(SaveFilePath));
+            // A mart whose rewards were all picked closes, as leaving it closes it.
+            if (IsPickedDeliveryReward() && CalculateDeliveryRewardRemainCount() == 0)
+            {
+                ClearDeliveryRewards();
+            }
             return;
         }
 

@@ -121,10 +121,13 @@ namespace Tests
         }
 
         [Fact]
-        public void ProceedGreysTheWonSlotAndReturnsTheBuyButtonAtTheNextPrice_WhenNoneRemainTheMenusHide()
+        public void ProceedGreysTheWonSlotAndReturnsTheBuyButtonAtTheNextPrice_WhenNoneRemainTheMenusHide_TheNextStartClosesTheMart()
         {
+            string folder;
+            int stars;
             using (Play play = new Play())
             {
+                folder = play.SaveFolder;
                 Enter(play);
                 play.Do("wait 6");
                 CoreManager.Instance.UpdateStar(10000, true);
@@ -142,6 +145,14 @@ namespace Tests
                 string none = play.Do("click " + Panel + "/Proceed Button", "wait 1", "show " + Panel);
                 Assert.DoesNotContain("sprite=Slot", none);
                 Assert.DoesNotContain("Button", none);
+                stars = CoreManager.Instance.StarCount;
+            }
+            using (Play play = new Play(folder))
+            {
+                Assert.Contains("Moving Mart Closed", play.Do("wait 3", "show " + Menu + "/Delivery"));
+                Assert.Equal(0, CoreManager.Instance.DeliveryProgress);
+                Assert.Contains("on its way", play.Do("click " + Menu + "/Delivery/Button", "show /Canvas/Modal Panel"));
+                Assert.Equal(stars, (int)play.Saved()["StarCount"]);
             }
         }
 
