@@ -152,6 +152,11 @@ public class CoreManager : MonoBehaviour
         if (File.Exists(SaveFilePath))
         {
             _data = JsonConvert.DeserializeObject<UserSaveData>(File.ReadAllText(SaveFilePath));
+            // A mart whose rewards were all picked closes, as leaving it closes it.
+            if (IsPickedDeliveryReward() && CalculateDeliveryRewardRemainCount() == 0)
+            {
+                ClearDeliveryRewards();
+            }
             return;
         }
 
@@ -1220,6 +1225,20 @@ public class CoreManager : MonoBehaviour
             EventManager.Instance.QueueEvent(EventManager.Instance.GetEvent<EvntLobbyDailyMissionCreated>());
         }
         return _data.DailyMission;
+    }
+
+    /// <summary>
+    /// The category reached its top level in a game: today's mission of the category (its
+    /// number less one) is complete. Saved once.
+    /// </summary>
+    public void CompleteDailyMission(ActionCategory category)
+    {
+        DailyMissionInfo info = GetDailyMissionInfo();
+        if (info.Category == (int)category + 1 && !info.Complete)
+        {
+            _data.DailyMission.Complete = true;
+            SaveData();
+        }
     }
 
     //---------------------------------------------------------------------------------------------------
