@@ -129,7 +129,7 @@ namespace Player
             Node.Image(canvas3d, "Invincible Mark", "Invincible");
         }
 
-        /// <summary>The vehicle on the Player layer, the camera following it, the Game Manager, a wall, a parked car, a viewer item.</summary>
+        /// <summary>The vehicle on the Player layer, the camera following it, the Game Manager, a wall, a parked car, six viewer items.</summary>
         static void World()
         {
             GameObject vehicle = Node.Obj(null, "Player Vehicle", typeof(BoxCollider), typeof(Rigidbody), typeof(VehicleController));
@@ -143,15 +143,21 @@ namespace Player
             camera.transform.rotation = Quaternion.Euler(50f, 0f, 0f);
             camera.GetComponent<GameCameraController>().Target = vehicle.transform;
 
-            Node.Obj(null, "Game Manager", typeof(GameManager)).GetComponent<GameManager>().PlayerVehicle = vehicle.GetComponent<VehicleController>();
+            GameManager manager = Node.Obj(null, "Game Manager", typeof(GameManager)).GetComponent<GameManager>();
+            manager.PlayerVehicle = vehicle.GetComponent<VehicleController>();
+            manager.ActionPointsPerLevel = 1f;
 
             Node.Obj(null, "City/Wall", typeof(BoxCollider)).transform.position = new Vector3(0f, 0f, 60f);
             GameObject car = Node.Obj(null, "City/Parked Car", typeof(BoxCollider), typeof(Rigidbody));
             car.transform.position = new Vector3(4f, 0f, 30f);
             car.GetComponent<Rigidbody>().mass = 300f;
-            GameObject item = Node.Obj(null, "City/map_item_viewer_3", typeof(BoxCollider));
-            item.GetComponent<BoxCollider>().isTrigger = true;
-            item.transform.position = new Vector3(0f, 0f, 20f);
+            for (int i = 0; i < 6; i++)
+            {
+                GameObject item = new GameObject("map_item_viewer_3", typeof(BoxCollider));
+                item.transform.SetParent(Node.Obj(null, "City").transform, false);
+                item.GetComponent<BoxCollider>().isTrigger = true;
+                item.transform.position = i == 0 ? new Vector3(0f, 0f, 20f) : new Vector3(-20f, 0f, 20f * i);
+            }
         }
     }
 }

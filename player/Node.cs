@@ -40,7 +40,8 @@ namespace Player
             foreach (string part in path.Split('/'))
             {
                 if (part.Length == 0) continue;
-                Transform next = cur == null ? null : cur.Find(part);
+                GameObject root = cur == null ? Engine.FindAny("/" + part) : null;
+                Transform next = root != null ? root.transform : cur == null ? null : cur.Find(part);
                 if (next == null)
                 {
                     GameObject go = ui ? new GameObject(part, typeof(RectTransform)) : new GameObject(part);

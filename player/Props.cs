@@ -18,6 +18,7 @@ namespace Player
             LayerMask.SetLayerName(13, "Block");
 
             Level level = Node.Obj(null, "Level", typeof(Level)).GetComponent<Level>();
+            level.City = Node.Obj(null, "City").transform;
             level.Place("Hostile_Police_01", 6f, 20f);
             level.Place("Explosive_Building_01", 0f, 26f);
             level.Place("Junkyard_Car_01", -6f, 26f);
@@ -32,13 +33,15 @@ namespace Player
     }
 
     /// <summary>
-    /// The level's spawner: when a game starts it takes each prop from the pool, puts it at its
-    /// place and hands it OnUsed; back in the lobby the props still out go back to the pool.
+    /// The level's spawner: when a game starts it puts the city's map items back, takes each prop
+    /// from the pool, puts it at its place and hands it OnUsed; back in the lobby the props still
+    /// out go back to the pool.
     /// </summary>
     public class Level : MonoBehaviour
     {
         public List<string> Pools = new List<string>();
         public List<Vector3> Places = new List<Vector3>();
+        public Transform City;                      // its objects (the map items a game takes) are back when a game starts
 
         private readonly List<GameObject> _taken = new List<GameObject>();
 
@@ -61,6 +64,10 @@ namespace Player
                 return;
             }
             ReturnProps();
+            foreach (Transform item in City)
+            {
+                item.gameObject.SetActive(true);
+            }
             for (int i = 0; i < Pools.Count; i++)
             {
                 GameObject prop = ObjectPoolManager.Instance.GetGameObject(Pools[i]);

@@ -109,7 +109,8 @@ namespace Tests
                 Live(play);
                 string bar = play.Do("touch /Player Vehicle /City/map_item_viewer_3", "wait 2", "show " + InGame + "/Top Bar");
                 Assert.Contains("Name  \"Tester\"", bar);
-                Assert.Contains("Star  animator state=Activate\n      Count  \"3\"", bar.Replace("\r", ""));
+                // 3 stars of the item, 10 of Attention's first level.
+                Assert.Contains("Star  animator state=Activate\n      Count  \"13\"", bar.Replace("\r", ""));
                 Assert.Contains("Game Time  \"00:03\"", bar);
             }
         }

@@ -65,10 +65,10 @@ namespace Tests
                 // 178 viewers count up; the record (0) falls at once.
                 Assert.Matches("Count  \"(?!178\")\\d+\"\\s+New Record", play.Do("wait 0.1", "show " + Body + "/Viewer"));
                 string screen = play.Do("wait 6", "show " + Body);
-                // 3 stars of the map item, 3 of a viewer gift, 50 for the record, less 28% (seq_light_02 takes 2 points off).
-                Assert.Matches("Count  \"178\"\\s+New Record\\s+Money\\s+Star\\s+Count  \"41\"\\s+Like\\s+Count  \"9\"", screen);
-                Assert.Matches("Map\\s+Count  \"\\+3\"\\s+Viewer\\s+Count  \"\\+3\"\\s+New Record\\s+Count  \"\\+50\"\\s+Skill\\s+Count  \"\\+0\"", screen);
-                Assert.Matches("Count  \"-15\" color=#FF1A00FF\\s+Title  \"Commission \\(28%\\)\"", screen);
+                // 10 stars of Attention's first level, 3 of the map item, 3 of a viewer gift, 50 for the record, less 28% (seq_light_02 takes 2 points off).
+                Assert.Matches("Count  \"178\"\\s+New Record\\s+Money\\s+Star\\s+Count  \"48\"\\s+Like\\s+Count  \"9\"", screen);
+                Assert.Matches("Count  \"\\+10\"\\s+Map\\s+Count  \"\\+3\"\\s+Viewer\\s+Count  \"\\+3\"\\s+New Record\\s+Count  \"\\+50\"\\s+Skill\\s+Count  \"\\+0\"", screen);
+                Assert.Matches("Count  \"-18\" color=#FF1A00FF\\s+Title  \"Commission \\(28%\\)\"", screen);
                 // seq_mic_02: 5% of the viewers in likes, rounded up.
                 Assert.Matches("Title  \"Viewer bonus \\(<sprite=12>x5.0%\\)\"\\s+Count  \"\\+9\"", screen);
             }
@@ -147,13 +147,19 @@ namespace Tests
             using (RankingServer.Start())
             using (Play play = Returning(save => { save["MissionDate"] = DateTime.Now.ToString("yyyy-MM-dd"); save["DailyMission"] = new JObject { ["Category"] = 1 }; }))
             {
-                GameManager.Instance.ActionPointsPerLevel = 0.1f;  // the viewer item's one Attention point reaches the top level
-                play.Do(Game(20f, "wait 8", "touch /Player Vehicle /City/map_item_viewer_3"));
+                // Each of the scene's six viewer items is an Attention point, and a point a level.
+                string[] items = Enumerable.Range(1, 6).Select(i => "touch /Player Vehicle /City/map_item_viewer_3[" + i + "]").ToArray();
+                play.Do(Game(20f, new[] { "wait 8" }.Concat(items).ToArray()));
+                Assert.Contains("Level  \"<size=-3>Lv.</size>6\"", play.Do("wait 6", "show " + Body + "/Star Detail/Action Category/Icons/Attention"));
                 Assert.True((bool)play.Saved()["DailyMission"]["Complete"]);
-                string lobby = play.Do("wait 6", "click " + R + "/Panel/Result/Next Button", "wait 1", "click " + Reward + "/Return Button", "wait 3",
+                string lobby = play.Do("click " + R + "/Panel/Result/Next Button", "wait 4", "click " + Reward + "/Return Button", "wait 3",
                     "click /Canvas/Lobby/Main Menu/Panel/Money Panel/Daily Mission", "show /Canvas/Lobby");
                 Assert.Matches("Daily Mission  interactable\\s+Notification", lobby);
                 Assert.Matches("Mission  \"Reach the top Attention level in a stream\"\\s+Complete", lobby);
+                // The next game has its six viewer items again.
+                string city = play.Do("click /Canvas/Lobby/Viewer Mission/Panel/Close Button", "wait 1", Platform, "wait 1",
+                    "click /Canvas/Lobby/Platform Selection/Panel/Game Start Button", "wait 6", "show /City");
+                Assert.Matches("City\\s+Wall\\s+Parked Car(\\s+map_item_viewer_3){6}\\s*$", city);
             }
         }
 
