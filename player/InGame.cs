@@ -145,16 +145,17 @@ namespace Player
 
             GameManager manager = Node.Obj(null, "Game Manager", typeof(GameManager)).GetComponent<GameManager>();
             manager.PlayerVehicle = vehicle.GetComponent<VehicleController>();
-            manager.ActionPointsPerLevel = 1f;
+            manager.ActionPointsPerLevel = 1f;         // the scene's value: a level a point
 
             Node.Obj(null, "City/Wall", typeof(BoxCollider)).transform.position = new Vector3(0f, 0f, 60f);
             GameObject car = Node.Obj(null, "City/Parked Car", typeof(BoxCollider), typeof(Rigidbody));
             car.transform.position = new Vector3(4f, 0f, 30f);
             car.GetComponent<Rigidbody>().mass = 300f;
+            Transform city = Node.Obj(null, "City").transform;
             for (int i = 0; i < 6; i++)
             {
                 GameObject item = new GameObject("map_item_viewer_3", typeof(BoxCollider));
-                item.transform.SetParent(Node.Obj(null, "City").transform, false);
+                item.transform.SetParent(city, false);
                 item.GetComponent<BoxCollider>().isTrigger = true;
                 item.transform.position = i == 0 ? new Vector3(0f, 0f, 20f) : new Vector3(-20f, 0f, 20f * i);
             }
