@@ -1140,8 +1140,8 @@ public class InGameResult : MonoBehaviour {
                 _txtRewardSliderCount.SetText(slider.ToString("N0"));
             }
 
-            // Exceed reward threshold! Mark as achieved.
-            if (CheckExceedProgressThreshold(next, slider)) {
+            // Exceed reward threshold! Mark as achieved, every slot that this step passes.
+            while (CheckExceedProgressThreshold(next, slider)) {
                 int idx = next;
                 next++;
 
@@ -1492,14 +1492,15 @@ public class InGameResult : MonoBehaviour {
                     Common.UserStatusType stype = GameLogicUtility.ConvertToUserStatus(data.ability_1_key);
                     float value = data.ability_1_value;
                     // The parenthesis opened here is closed either by the second ability or by the
-                    // ")" in the else branch.
+                    // ")" after it.
                     sb.AppendFormat(" ({0}", GameLogicUtility.AssembleAbilityString(stype, value));
                 }
                 if (data.ability_2_key > 0) {
                     Common.UserStatusType stype = GameLogicUtility.ConvertToUserStatus(data.ability_2_key);
                     float value = data.ability_2_value;
-                    sb.AppendFormat(", {0})", GameLogicUtility.AssembleAbilityString(stype, value));
-                } else {
+                    string format = data.ability_1_key > 0 ? ", {0})" : " ({0})";
+                    sb.AppendFormat(format, GameLogicUtility.AssembleAbilityString(stype, value));
+                } else if (data.ability_1_key > 0) {
                     sb.Append(")");
                 }
 

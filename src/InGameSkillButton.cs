@@ -76,8 +76,8 @@ public class InGameSkillButton : InGameBase, IPointerDownHandler
 			_rttr.anchoredPosition = new Vector2(170.0f, 300.0f);
 
 		var vehicle_data = CoreManager.Instance.CurrentVehicleData;
-		// A missing vehicle hides the button here, but the ready-phase handler still slides it in
-		// in that case, because it only skips when the data is present and has no skill.
+		// A missing vehicle or one without a skill hides the button here, and the ready-phase
+		// handler skips it the same way.
 		if (vehicle_data == null || vehicle_data.has_skill == false)
 		{
 			gameObject.SetActive(false);
@@ -201,7 +201,7 @@ public class InGameSkillButton : InGameBase, IPointerDownHandler
 	private void OnEvent(EvntGameInGameReadyProcess e)
 	{
 		var vehicle_data = CoreManager.Instance.CurrentVehicleData;
-		if (vehicle_data != null && vehicle_data.has_skill == false)
+		if (vehicle_data == null || vehicle_data.has_skill == false)
 			return;
 
 		if (e.Phase == EvntGameInGameReadyProcess.PhaseType.End)

@@ -197,10 +197,9 @@ public class InGameTopBar : InGameBase
 		// plus 1, so 26 stars that frame.
 		var acceleration = ( ( float )( current_star - this._currentStar ) * 7.5f ) + 10.0f;
 		var variation = Mathf.RoundToInt( acceleration * Time.deltaTime );
-		// When the total falls, variation is still positive or zero, so each frame moves down by
-		// at most 1; the Max keeps it from going below 0.
+		// When the total falls, the Max keeps the shown count from going below the total.
 		if ( this._currentStar > current_star )
-			this._currentStar = Mathf.Max( 0, ( this._currentStar + ( variation - this._kDefaultMoneyVariation ) ) );
+			this._currentStar = Mathf.Max( current_star, ( this._currentStar + ( variation - this._kDefaultMoneyVariation ) ) );
 		else
 			this._currentStar = Mathf.Min( current_star, ( this._currentStar + ( variation + this._kDefaultMoneyVariation ) ) );
 
@@ -220,7 +219,7 @@ public class InGameTopBar : InGameBase
 		var acceleration = ( ( float )( current_like - this._currentLike ) * 7.5f ) + 10.0f;
 		var variation = Mathf.RoundToInt( acceleration * Time.deltaTime );
 		if ( this._currentLike > current_like )
-			this._currentLike = Mathf.Max( 0, ( this._currentLike + ( variation - this._kDefaultMoneyVariation ) ) );
+			this._currentLike = Mathf.Max( current_like, ( this._currentLike + ( variation - this._kDefaultMoneyVariation ) ) );
 		else
 			this._currentLike = Mathf.Min( current_like, ( this._currentLike + ( variation + this._kDefaultMoneyVariation ) ) );
 

@@ -113,7 +113,7 @@ public class InGameViewerCount : InGameBase
 
 	/// <summary>
 	/// Works like the top bar counters: the step scales with the gap plus 1 on the way up, and a
-	/// drop moves at most 1 per frame and stops at 0.
+	/// drop stops at the target.
 	/// </summary>
 	private void UpdateViewerCount( )
 	{
@@ -132,7 +132,7 @@ public class InGameViewerCount : InGameBase
 		if ( this._currentViewerCount > viewer )
 		{
 			var decrease = this._currentViewerCount + ( increment - this._kDefaultViewerVariation );
-			this._currentViewerCount = Mathf.Max( 0, decrease );
+			this._currentViewerCount = Mathf.Max( viewer, decrease );
 		}
 		else
 		{

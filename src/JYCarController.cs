@@ -57,9 +57,12 @@ public class JYCarController : ObjectPoolEntry
         GameObject target = other.attachedRigidbody.gameObject;
         if (target == null) { return; }
 
-        // A flame trap only burns the wreck in place; it does not start the explosion timer or
-        // return the object to the pool.
-        if (target.tag.Equals("Trap Flame")) { ProcessBlaze(); }
+        // A flame trap only burns a live wreck in place; it does not start the explosion timer
+        // or return the object to the pool.
+        if (target.tag.Equals("Trap Flame") && gameObject.layer != LayerMask.NameToLayer("Dead Vehicle"))
+        {
+            ProcessBlaze();
+        }
     }
 
     /// <summary>
@@ -89,7 +92,8 @@ public class JYCarController : ObjectPoolEntry
 
     private void ProcessDestroy()
     {
-        SendDestroyEvent();
+        // A wreck already burnt was reported by ProcessBlaze.
+        if (gameObject.layer != LayerMask.NameToLayer("Dead Vehicle")) { SendDestroyEvent(); }
 
         GameManager.Instance.CreateEffect(_transform.position, "Explosion_5_01");
 

@@ -749,11 +749,11 @@ public class LobbyVehicleShop : LobbyMenu
 					float step1 = Mathf.Max(40.0f - deceleration, 25.0f) * Time.deltaTime;
 					float step2 = step1;
 					
-					moveDistance += step1;
 					if(step1 > kMoveDistance - moveDistance)
 					{
 						step2 = kMoveDistance - moveDistance;
 					}
+					moveDistance += step1;
 					
 					if(info.RttrVariation != null)
 					{

@@ -52,8 +52,7 @@ public abstract class ScrollSelection : MonoBehaviour {
             this._rttrContents = (this._sr != null) ? this._sr.content : null;
         }
 
-        // ResetVariables writes _rttrContents.anchoredPosition directly, so Awake on an object
-        // without a "Selection" ScrollRect would throw here.
+        // ResetVariables moves the contents only when a "Selection" ScrollRect was found.
         this.ResetVariables();
     }
 
@@ -114,7 +113,9 @@ public abstract class ScrollSelection : MonoBehaviour {
         // Snap starts as already done so the list does not slide on its own before any entry is
         // selected.
         this._snap = true; // 처음엔 자동으로 움직여선 안됨
-        this._rttrContents.anchoredPosition = Vector2.zero;
+        if (this._rttrContents != null) {
+            this._rttrContents.anchoredPosition = Vector2.zero;
+        }
     }
 
     /// <summary>

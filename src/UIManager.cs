@@ -1374,7 +1374,7 @@ public class UIManager : MonoBehaviour
                 
                 // The copied region is fixed at 512 by 295 pixels, read from the GameOver render
                 // texture. Nothing else in this method uses the Texture2D after the pixels are
-                // read.
+                // read, so it is destroyed at once.
                 Texture2D image_2d = new Texture2D(512, 295, TextureFormat.ARGB32, false);
                 RenderTexture.active = texture;
                 image_2d.ReadPixels(new Rect(0.0f, 0.0f, 512.0f, 295.0f), 0, 0);
@@ -1382,6 +1382,7 @@ public class UIManager : MonoBehaviour
                 // draw to the screen again.
                 tmpCamera.targetTexture = null;
                 RenderTexture.active = null;
+                Destroy(image_2d);
             }
 
             yield return null;

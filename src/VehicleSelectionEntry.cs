@@ -233,8 +233,8 @@ public class VehicleSelectionEntry : SelectionEntry, IPointerDownHandler, IPoint
 
     #region CALLBACK
     /// <summary>
-    /// Refreshes owned, locked and new states only in the garage menu and only for the tile showing
-    /// the current vehicle.
+    /// Refreshes owned, rented, locked and new states only in the garage menu and only for the
+    /// tile showing the current vehicle.
     /// </summary>
     private void OnEvent(EvntLobbyAcquiredVehicle e) {
         if (UIManager.Instance.CurrentLobbyMenuType != Common.LobbyMenuType.Garage) {
@@ -256,9 +256,20 @@ public class VehicleSelectionEntry : SelectionEntry, IPointerDownHandler, IPoint
 
         var is_owned = CoreManager.Instance.IsOwnedVehicle(this._vehicleData.Key);
         var is_new_vehicle = CoreManager.Instance.IsBrandNewVehicle(this._vehicleData.Key);
+        var rented_index = CoreManager.Instance.RentedSlotIndex;
+        var is_rented = (rented_index >= 0) &&
+            this._vehicleData.Key.Equals(CoreManager.Instance.GetRentalShopVehicleKey(rented_index));
 
         if (this._locked != null) {
-            this._locked.SetActive(is_owned == false);
+            this._locked.SetActive((is_owned == false) && (is_rented == false));
+        }
+
+        if (this._rentedKey != null) {
+            this._rentedKey.SetActive(is_rented);
+        }
+
+        if (this._rentedBack != null) {
+            this._rentedBack.SetActive(is_rented);
         }
 
         if (this._owned != null) {

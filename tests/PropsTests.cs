@@ -36,7 +36,7 @@ namespace Tests
                 Assert.Contains("Junkyard_Car_01", play.Do("touch /Player Vehicle /Level/Explosive_Building_01", "wait 1.4", "show /Level"));
                 Assert.NotEqual(Vector3.zero, wreck.GetComponent<Rigidbody>().velocity);
                 Assert.DoesNotContain("Junkyard_Car_01", play.Do("wait 0.2", "show /Level"));
-                Assert.Contains("Count  \"6\"", play.Do("wait 0.5", "show /Canvas/InGame/Top Bar/Right/Like"));
+                Assert.Contains("Count  \"3\"", play.Do("wait 0.5", "show /Canvas/InGame/Top Bar/Right/Like"));
             }
         }
 
