@@ -85,7 +85,7 @@ namespace Player
         }
 
         //-----------------------------------------------------------------------------------------
-        // Garage and studio: what entering them needs (issue 7 adds their lists)
+        // Garage and studio: what entering them needs (Garage.cs adds their lists)
         //-----------------------------------------------------------------------------------------
         static void Garage(Transform lobby)
         {
