@@ -353,7 +353,7 @@ public class GUIResult : MonoBehaviour
         if (!CoreManager.Instance.GetCurrentPlatformInfo(out PlatformInfo platform_info))
             yield break;
 
-        int last_count = (int)platform_info.CurrentRanking;
+        int last_count = platform_info.CurrentRanking;
         // The reply rank is zero-based and the display is one-based, so server 0 shows as #1.
         int current_count = m_rankingResult.Ranking + 1;
 

@@ -167,7 +167,7 @@ public class InGameResult : MonoBehaviour {
         // The new-record bonus is added before commission, so the commission is also taken from
         // it. The comparison uses the record from before this round, so matching the old record
         // earns nothing.
-        if (viewerCount > (int)_prevPlatformInfo.ViewerRecord) {
+        if (viewerCount > _prevPlatformInfo.ViewerRecord) {
             bonus = Common.Globals.NewRecordReward;
         }
         _originalStarCount = starCount + bonus;
@@ -494,7 +494,7 @@ public class InGameResult : MonoBehaviour {
         // Update new record gift count.
         if (_txtResultRecordCount != null && sb != null) {
             int viewerCount = GameManager.Instance.CurrentViewerCount;
-            int viewerRecord = (int)_prevPlatformInfo.ViewerRecord;
+            int viewerRecord = _prevPlatformInfo.ViewerRecord;
             // The record bonus is re-derived from the pre-round snapshot, matching the bonus added
             // in ProcessInitialIncome.
             int reward = (viewerCount > viewerRecord) ? Common.Globals.NewRecordReward : 0;
@@ -615,7 +615,7 @@ public class InGameResult : MonoBehaviour {
             }
 
             // Found new viewer record! show.
-            if (current > (int)_prevPlatformInfo.ViewerRecord) {
+            if (current > _prevPlatformInfo.ViewerRecord) {
                 if (_newRecordMark != null && !_newRecordMark.activeSelf) {
                     MasterAudio.PlaySoundAndForget ("GUI_Ingame_NewRecord");
                     _newRecordMark.SetActive (true);
@@ -831,7 +831,7 @@ public class InGameResult : MonoBehaviour {
 
         // Update viewer count.
         int viewerCount = GameManager.Instance.CurrentViewerCount;
-        int totalViewer = (int)_prevPlatformInfo.TotalViewer;
+        int totalViewer = _prevPlatformInfo.TotalViewer;
         if (_txtRewardViewerCount != null) {
             _txtRewardViewerCount.SetText(viewerCount.ToString("N0"));
         }
@@ -1098,7 +1098,7 @@ public class InGameResult : MonoBehaviour {
         if (pdata == null) yield break;
 
         int maxViewerCount = pdata.reward_6_threshold;
-        int totalViewerStart = (int)_prevPlatformInfo.TotalViewer;
+        int totalViewerStart = _prevPlatformInfo.TotalViewer;
         if (maxViewerCount <= 0) yield break;
 
         int viewerCount = GameManager.Instance.CurrentViewerCount;
@@ -1226,7 +1226,7 @@ public class InGameResult : MonoBehaviour {
         _receiveRanking = false;
         // This reads platform info after ProcessPlatformProgress, unlike _prevPlatformInfo, so the
         // submitted score is the total that includes this round.
-        int score = (int)prevInfo.TotalViewer;
+        int score = prevInfo.TotalViewer;
 
         _wwwContainer.Clear();
         _wwwContainer.Add("leaderboard", pdata.lb_name);
@@ -1272,7 +1272,7 @@ public class InGameResult : MonoBehaviour {
         }
 
         // Update ranking information.
-        int lastRanking = (int)info.CurrentRanking;
+        int lastRanking = info.CurrentRanking;
         // The server's Ranking value has one added before it is stored and shown. For example, 0
         // is displayed as #1.
         int currentRanking = _rankingResult.Ranking + 1;

@@ -529,15 +529,14 @@ public class LobbyPlatform : MonoBehaviour
 
         // 마지막 보상치 대비 누적 시청자 비율에 따라서 slider와 progress gauge의 길이를 갱신
         int threshold = platform_data.reward_6_threshold;
-        // The viewer total is truncated to int before the ratio is taken.
-        int viewer = (int)platform_info.TotalViewer;
+        int viewer = platform_info.TotalViewer;
         // A threshold of zero or less leaves the gauge and slider unchanged.
         if (threshold > 0)
         {
             // Progress is measured against the sixth reward's threshold and clamped to 0..1, so
             // totals past it show a full gauge. Example: 2500 viewers against a threshold of 10000
             // with a 400 wide gauge gives width 100.
-            float rate = Mathf.Clamp01((float)viewer / (float)threshold);
+            float rate = Mathf.Clamp01((float)viewer / threshold);
             float width = _kDefaultProgressGaugeSize.x * rate;
 
             if (_rttrProgressGauge != null)
@@ -591,42 +590,42 @@ public class LobbyPlatform : MonoBehaviour
                     viewer_threshold = platform_data.reward_1_threshold;
                     product_id = platform_data.reward_1_int;
                     product_key = platform_data.reward_1_string;
-                    is_achieve_reward = (bool)platform_info.AchieveReward1;
+                    is_achieve_reward = platform_info.AchieveReward1;
                     break;
                 case 2:
                     category = platform_data.reward_2_category;
                     viewer_threshold = platform_data.reward_2_threshold;
                     product_id = platform_data.reward_2_int;
                     product_key = platform_data.reward_2_string;
-                    is_achieve_reward = (bool)platform_info.AchieveReward2;
+                    is_achieve_reward = platform_info.AchieveReward2;
                     break;
                 case 3:
                     category = platform_data.reward_3_category;
                     viewer_threshold = platform_data.reward_3_threshold;
                     product_id = platform_data.reward_3_int;
                     product_key = platform_data.reward_3_string;
-                    is_achieve_reward = (bool)platform_info.AchieveReward3;
+                    is_achieve_reward = platform_info.AchieveReward3;
                     break;
                 case 4:
                     category = platform_data.reward_4_category;
                     viewer_threshold = platform_data.reward_4_threshold;
                     product_id = platform_data.reward_4_int;
                     product_key = platform_data.reward_4_string;
-                    is_achieve_reward = (bool)platform_info.AchieveReward4;
+                    is_achieve_reward = platform_info.AchieveReward4;
                     break;
                 case 5:
                     category = platform_data.reward_5_category;
                     viewer_threshold = platform_data.reward_5_threshold;
                     product_id = platform_data.reward_5_int;
                     product_key = platform_data.reward_5_string;
-                    is_achieve_reward = (bool)platform_info.AchieveReward5;
+                    is_achieve_reward = platform_info.AchieveReward5;
                     break;
                 case 6:
                     category = platform_data.reward_6_category;
                     viewer_threshold = platform_data.reward_6_threshold;
                     product_id = platform_data.reward_6_int;
                     product_key = platform_data.reward_6_string;
-                    is_achieve_reward = (bool)platform_info.AchieveReward6;
+                    is_achieve_reward = platform_info.AchieveReward6;
                     break;
                 default:
                     break;

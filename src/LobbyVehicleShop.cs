@@ -378,7 +378,7 @@ public class LobbyVehicleShop : LobbyMenu
 			
 			// Each tier gets the share of graph width matching its weight. For example, with a
 			// total of 200, a width of 400 and Common at 50, the first point sits at x = 100.
-			ratio = Mathf.Clamp01((float)w / (float)total);
+			ratio = Mathf.Clamp01((float)w / total);
 			
 			destination += sizeMax.x * ratio;
 			
@@ -578,7 +578,7 @@ public class LobbyVehicleShop : LobbyMenu
 			Rarity r = GameLogicUtility.ConvertToRarity(i);
 			int w = CoreManager.Instance.GetVehicleShopWeight(r);
 			
-			ratio = Mathf.Clamp01((float)w / (float)total);
+			ratio = Mathf.Clamp01((float)w / total);
 			
 			destination += sizeMax.x * ratio;
 
