@@ -956,9 +956,9 @@ public class InGameResult : MonoBehaviour {
             rgui.TxtThreshold.color = textColor;
         }
         if (rgui.AchievedEffect != null) rgui.AchievedEffect.SetActive(false);
-        // Categories 3 and 4 show a "+amount" count. These same categories get no pop-up notice
-        // (see ProcessRewardNotification).
-        if (category == 3 || category == 4) {
+        // Reward cards and gift boxes show a "+amount" count. These same categories get no pop-up
+        // notice (see ProcessRewardNotification).
+        if (category == (int)Common.RewardCategory.RewardCard || category == (int)Common.RewardCategory.GiftBox) {
             if (rgui.Count != null) rgui.Count.SetActive(true);
             if (rgui.TxtCount != null && sb != null) {
                 sb.Length = 0;
@@ -1420,7 +1420,7 @@ public class InGameResult : MonoBehaviour {
         }
 
         // Skip "other" packages.
-        if (info.Category == 3 || info.Category == 4) {
+        if (info.Category == (int)Common.RewardCategory.RewardCard || info.Category == (int)Common.RewardCategory.GiftBox) {
             return;
         }
 
@@ -1446,7 +1446,7 @@ public class InGameResult : MonoBehaviour {
 
         string text = string.Empty;
         switch (info.Category) {
-        case 1: { // Vehicle
+        case (int)Common.RewardCategory.Vehicle: {
                 GameDataEditor.GDEVehicleData data;
                 if (!CoreManager.Instance.GetVehicleData(info.DataKey, out data) || data == null) {
                     break;
@@ -1466,7 +1466,7 @@ public class InGameResult : MonoBehaviour {
                 text = reward.Replace("{VALUE}", sb.ToString());
                 break;
             }
-        case 2: { // Platform
+        case (int)Common.RewardCategory.Platform: {
                 GameDataEditor.GDEPlatformData data = CoreManager.Instance.GetPlatformData(info.DataKey);
                 if (data == null) {
                     break;
@@ -1479,7 +1479,7 @@ public class InGameResult : MonoBehaviour {
                 text = reward.Replace("{VALUE}", sb.ToString());
                 break;
             }
-        case 5: { // Studio Equipment
+        case (int)Common.RewardCategory.StudioEquipment: {
                 GameDataEditor.GDEStudioEquipmentData data = CoreManager.Instance.GetSEQData(info.DataKey);
                 // If the lookup fails, the text is left unchanged, the same as with a failed
                 // lookup in the other cases. The description then keeps the previous notice's
