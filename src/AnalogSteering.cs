@@ -60,8 +60,8 @@ public class AnalogSteering : Steering, IPointerDownHandler, IPointerUpHandler, 
 
 		// calculate local point
 		var local_point = Vector2.zero;
-		var is_not_failure = RectTransformUtility.ScreenPointToLocalPointInRectangle( rttr, eventData.position, eventData.enterEventCamera, out local_point );
-		if ( is_not_failure == true )
+		var is_converted = RectTransformUtility.ScreenPointToLocalPointInRectangle( rttr, eventData.position, eventData.enterEventCamera, out local_point );
+		if ( is_converted == true )
 			this.ShowSteering( local_point );
 	}
 

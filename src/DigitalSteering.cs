@@ -17,7 +17,7 @@ public class DigitalSteering : Steering, IPointerDownHandler, IPointerUpHandler
 
 	// timer
 	private float _updateTimer;
-	private float _timeElpased;
+	private float _timeElapsed;
 
 	// constants
 	private readonly float _kTick = 0.05f;
@@ -56,7 +56,7 @@ public class DigitalSteering : Steering, IPointerDownHandler, IPointerUpHandler
 
 		// reset timers
 		this._updateTimer = 0.0f;
-		this._timeElpased = 0.0f;
+		this._timeElapsed = 0.0f;
 
 		// first touch is not empty
 		if ( this._primaryPointerID != this._kNullPointerID )
@@ -116,7 +116,7 @@ public class DigitalSteering : Steering, IPointerDownHandler, IPointerUpHandler
 
 		// The timer restarts after each tick, so InProgress goes out every 0.05 s.
 		this._updateTimer = 0.0f;
-		this._timeElpased += this._kTick;
+		this._timeElapsed += this._kTick;
 		this.SendSteeringEvent( EvntInputSteering.PhaseType.InProgress, this.CalculateSteerRatio( ) );
 	}
 #endregion
@@ -169,7 +169,7 @@ public class DigitalSteering : Steering, IPointerDownHandler, IPointerUpHandler
 		var time_to_max_dir = ( controller.EnableDrift ) ? this._timeToMaxDirectionForDrift : this._timeToMaxDirection;
 		// Example without drift: after 0.05 s it is 0.05/0.1 + 0.15 = 0.65; with drift, 0.05/0.2 +
 		// 0.5 = 0.75. It is clamped to ±1.
-		var ratio = ( ( this._timeElpased / time_to_max_dir ) + initial_ratio ) * this._direction;
+		var ratio = ( ( this._timeElapsed / time_to_max_dir ) + initial_ratio ) * this._direction;
 		ratio = Mathf.Clamp( ratio, -1.0f, 1.0f );
 
 		return ratio;
@@ -183,7 +183,7 @@ public class DigitalSteering : Steering, IPointerDownHandler, IPointerUpHandler
 		this._direction = 0;
 		this._secondaryDirection = 0;
 		this._updateTimer = 0.0f;
-		this._timeElpased = 0.0f;
+		this._timeElapsed = 0.0f;
 	}
 
 

@@ -16,7 +16,7 @@ using Common.ObjectModel;
 public class GUIResult : MonoBehaviour
 {
     private GameObject m_panel = null;
-    private Button m_btnAdsNoCommition = null;
+    private Button m_btnAdsNoCommission = null;
 
     //결과창 파트 : 시청자수
     private TextMeshProUGUI m_txtViewerCount = null;
@@ -80,13 +80,13 @@ public class GUIResult : MonoBehaviour
             m_ctrlReward = tr_reward_progress.GetComponent<GUIProgressReward>();
 
         //광고 시청 후 보상받기
-        Transform tr_btn_ads_no_commition = transform.Find("Panel/Button Ads");
-        if (tr_btn_ads_no_commition != null)
+        Transform tr_btn_ads_no_commission = transform.Find("Panel/Button Ads");
+        if (tr_btn_ads_no_commission != null)
         {
-            m_btnAdsNoCommition = tr_btn_ads_no_commition.GetComponent<Button>();
-            if (m_btnAdsNoCommition != null)
+            m_btnAdsNoCommission = tr_btn_ads_no_commission.GetComponent<Button>();
+            if (m_btnAdsNoCommission != null)
             {
-                m_btnAdsNoCommition.onClick.AddListener(() =>
+                m_btnAdsNoCommission.onClick.AddListener(() =>
                 {
                 });
             }
@@ -108,13 +108,13 @@ public class GUIResult : MonoBehaviour
         if (tr_panel == null)
             return;
 
-        Transform tr_title_count = tr_panel.Find("Count");
-        if (tr_title_count != null)
-            m_txtRanking = tr_title_count.GetComponent<TextMeshProUGUI>();
+        Transform tr_count = tr_panel.Find("Count");
+        if (tr_count != null)
+            m_txtRanking = tr_count.GetComponent<TextMeshProUGUI>();
 
-        Transform tr_title_variation = tr_panel.Find("Variation");
-        if (tr_title_variation != null)
-            m_txtRankingVariation = tr_title_variation.GetComponent<TextMeshProUGUI>();
+        Transform tr_variation = tr_panel.Find("Variation");
+        if (tr_variation != null)
+            m_txtRankingVariation = tr_variation.GetComponent<TextMeshProUGUI>();
     }
 
     private void InitializeStarPanel()
@@ -127,13 +127,13 @@ public class GUIResult : MonoBehaviour
         if (tr_income != null)
             m_txtStarBase = tr_income.GetComponent<TextMeshProUGUI>();
 
-        Transform tr_commission_title = tr_panel.Find("Commission/Count");
-        if (tr_commission_title != null)
-            m_txtStarCommission = tr_commission_title.GetComponent<TextMeshProUGUI>();
+        Transform tr_commission_count = tr_panel.Find("Commission/Count");
+        if (tr_commission_count != null)
+            m_txtStarCommission = tr_commission_count.GetComponent<TextMeshProUGUI>();
 
-        Transform tr_commission_value = tr_panel.Find("Commission/Title");
-        if (tr_commission_value != null)
-            m_txtStarCommissionTitle = tr_commission_value.GetComponent<TextMeshProUGUI>();
+        Transform tr_commission_title = tr_panel.Find("Commission/Title");
+        if (tr_commission_title != null)
+            m_txtStarCommissionTitle = tr_commission_title.GetComponent<TextMeshProUGUI>();
 
         Transform tr_star_result = tr_panel.Find("Result/Count");
         if (tr_star_result != null)
@@ -175,8 +175,8 @@ public class GUIResult : MonoBehaviour
         if (!CoreManager.Instance.GetCurrentPlatformInfo(out PlatformInfo platform_info))
             return;
 
-        GameDataEditor.GDEPlatformData platform_value = CoreManager.Instance.GetCurrentPlatformData();
-        if (platform_value == null)
+        GameDataEditor.GDEPlatformData platform_data = CoreManager.Instance.GetCurrentPlatformData();
+        if (platform_data == null)
             return;
 
         //체크 초기화
@@ -187,7 +187,7 @@ public class GUIResult : MonoBehaviour
 
         //데이터 구비
         m_wwwContainer.Clear();
-        m_wwwContainer.Add("leaderboard", platform_value.lb_name);
+        m_wwwContainer.Add("leaderboard", platform_data.lb_name);
         m_wwwContainer.Add("userid", CoreManager.Instance.UUID);
         m_wwwContainer.Add("score", platform_info.TotalViewer.ToString());
 
@@ -246,14 +246,14 @@ public class GUIResult : MonoBehaviour
         int view_count = GameManager.Instance.CurrentViewerCount;
 
         //보상 : 플랫폼 수수료 산정
-        float comission = CoreManager.Instance.CalculatePlatformCommission();
+        float commission = CoreManager.Instance.CalculatePlatformCommission();
 
         //보상 : 최종 별 갯수 산정
         int base_star_count = GameManager.Instance.CurrentStarCount;
         m_originalStarCount = base_star_count;      //수수료 계산을 가능하게 하기 위한 별 갯수 오리지날 데이터
         // Commission is a percentage, floored so the player never loses a fractional star; e.g.
         // 157 stars at 12.5% gives floor(19.625) = 19, leaving 138.
-        m_starCommission = Mathf.FloorToInt(m_originalStarCount * comission * 0.01f);
+        m_starCommission = Mathf.FloorToInt(m_originalStarCount * commission * 0.01f);
 
         // Clamped at zero so a commission of 100% or more never yields a negative star award.
         int final_star = Mathf.Max(0, m_originalStarCount - m_starCommission);
@@ -291,7 +291,7 @@ public class GUIResult : MonoBehaviour
             sb.Length = 0;
             // The percentage is truncated to an integer and padded to two digits, so 7.9 shows as
             // 07%.
-            sb.AppendFormat("{0} ({1:D2}%)", commission_title, (int)comission);
+            sb.AppendFormat("{0} ({1:D2}%)", commission_title, (int)commission);
             m_txtStarCommissionTitle.SetText(sb.ToString());
         }
         if (m_txtStarCommission != null && sb != null)
@@ -353,12 +353,12 @@ public class GUIResult : MonoBehaviour
         if (!CoreManager.Instance.GetCurrentPlatformInfo(out PlatformInfo platform_info))
             yield break;
 
-        int last_count = platform_info.CurrentRanking;
+        int last_ranking = platform_info.CurrentRanking;
         // The reply rank is zero-based and the display is one-based, so server 0 shows as #1.
-        int current_count = m_rankingResult.Ranking + 1;
+        int current_ranking = m_rankingResult.Ranking + 1;
 
         //후처리 : 랭킹점수 최신화
-        CoreManager.Instance.UpdateCurrentPlatformRanking(current_count);
+        CoreManager.Instance.UpdateCurrentPlatformRanking(current_ranking);
 
         StringBuilder sb = ResourceManager.Instance.StringBuilder;
 
@@ -366,7 +366,7 @@ public class GUIResult : MonoBehaviour
         if (m_txtRanking != null && sb != null)
         {
             sb.Length = 0;
-            sb.AppendFormat("#{0}", current_count);
+            sb.AppendFormat("#{0}", current_ranking);
             m_txtRanking.SetText(sb.ToString());
         }
 
@@ -374,13 +374,13 @@ public class GUIResult : MonoBehaviour
         {
             // A positive value means the rank improved; e.g. moving from 12 to 9 gives 3. With no
             // previous rank (0 or less), the change shows as 0.
-            int work_count = (last_count > 0) ? last_count - current_count : 0;
+            int ranking_change = (last_ranking > 0) ? last_ranking - current_ranking : 0;
             sb.Length = 0;
             // A zero change uses the same sprite as an improvement.
-            if (work_count >= 0)
-                sb.AppendFormat("<sprite=14> {0}", Mathf.Abs(work_count));
+            if (ranking_change >= 0)
+                sb.AppendFormat("<sprite=14> {0}", Mathf.Abs(ranking_change));
             else
-                sb.AppendFormat("<sprite=13> {0}", Mathf.Abs(work_count));
+                sb.AppendFormat("<sprite=13> {0}", Mathf.Abs(ranking_change));
             m_txtRankingVariation.SetText(sb.ToString());
         }
     }

@@ -34,7 +34,7 @@ public class HostileCitizen : Citizen
     {
         base.Update();
 
-        ProcessDisapper();
+        ProcessDisappear();
 
         if (_victims != null) { _victims.UpdateVictims(); }
     }
@@ -74,7 +74,7 @@ public class HostileCitizen : Citizen
         return Common.ECitizenType.Police;
     }
 
-    private void ProcessDisapper()
+    private void ProcessDisappear()
     {
         if (_transform == null) { return; }
 

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// A pooled coin (pool "Money_Particle_01", in /Canvas/InGame/Particles): it bursts from a world
-/// point (Mode3D) or a point of its parent, spreads along SpredDirection for a moment, then flies
+/// point (Mode3D) or a point of its parent, spreads along SpreadDirection for a moment, then flies
 /// to the star or like panel, where it sends EvntGameObtainMoneyParticle and goes back to the
 /// pool. Grade 0..2 (coins of 1, 5 and 10) sizes it.
 /// </summary>
@@ -24,7 +24,7 @@ public class InGameMoneyParticle : ObjectPoolEntry
     [HideInInspector]
     public Vector2 SourceLocation2D;
     [HideInInspector]
-    public Vector2 SpredDirection;
+    public Vector2 SpreadDirection;
 
     // Inspector
     public float SpreadDuration = 0.25f;
@@ -70,7 +70,7 @@ public class InGameMoneyParticle : ObjectPoolEntry
         _timeElapsed += Time.deltaTime;
         if (!_absorb)
         {
-            _rttr.anchoredPosition += SpredDirection.normalized * (SpreadSpeed * Time.deltaTime);
+            _rttr.anchoredPosition += SpreadDirection.normalized * (SpreadSpeed * Time.deltaTime);
             if (_timeElapsed > SpreadDuration)
             {
                 _absorb = true;

@@ -345,17 +345,17 @@ public class InGameResult : MonoBehaviour {
             _resultStarDetail = starDetail.gameObject;
             _cgResultStarDetail = starDetail.GetComponent<CanvasGroup>();
         }
-        var almLevel = transform.Find("Panel/Result/Body/Star Detail/Action Category/Icons/Attention/Level");
-        if (almLevel != null) {
-            _txtResultAttentionLevel = almLevel.GetComponent<TextMeshProUGUI>();
+        var attentionLevel = transform.Find("Panel/Result/Body/Star Detail/Action Category/Icons/Attention/Level");
+        if (attentionLevel != null) {
+            _txtResultAttentionLevel = attentionLevel.GetComponent<TextMeshProUGUI>();
         }
-        var dvLevel = transform.Find("Panel/Result/Body/Star Detail/Action Category/Icons/Devastator/Level");
-        if (dvLevel != null) {
-            _txtResultDevastatorLevel = dvLevel.GetComponent<TextMeshProUGUI>();
+        var devastatorLevel = transform.Find("Panel/Result/Body/Star Detail/Action Category/Icons/Devastator/Level");
+        if (devastatorLevel != null) {
+            _txtResultDevastatorLevel = devastatorLevel.GetComponent<TextMeshProUGUI>();
         }
-        var cmiLevel = transform.Find("Panel/Result/Body/Star Detail/Action Category/Icons/Criminal/Level");
-        if (cmiLevel != null) {
-            _txtResultCriminalLevel = cmiLevel.GetComponent<TextMeshProUGUI>();
+        var criminalLevel = transform.Find("Panel/Result/Body/Star Detail/Action Category/Icons/Criminal/Level");
+        if (criminalLevel != null) {
+            _txtResultCriminalLevel = criminalLevel.GetComponent<TextMeshProUGUI>();
         }
         var apCount = transform.Find("Panel/Result/Body/Star Detail/Action Category/Count");
         if (apCount != null) {
@@ -365,9 +365,9 @@ public class InGameResult : MonoBehaviour {
         if (mapCount != null) {
             _txtResultMapItemCount = mapCount.GetComponent<TextMeshProUGUI>();
         }
-        var vrCount = transform.Find("Panel/Result/Body/Star Detail/Viewer/Count");
-        if (vrCount != null) {
-            _txtResultViewerGiftCount = vrCount.GetComponent<TextMeshProUGUI>();
+        var viewerGiftCount = transform.Find("Panel/Result/Body/Star Detail/Viewer/Count");
+        if (viewerGiftCount != null) {
+            _txtResultViewerGiftCount = viewerGiftCount.GetComponent<TextMeshProUGUI>();
         }
         var recordCount = transform.Find("Panel/Result/Body/Star Detail/New Record/Count");
         if (recordCount != null) {
@@ -422,7 +422,7 @@ public class InGameResult : MonoBehaviour {
                 // during one ad.
                 button.onClick.AddListener(() => {
                     OnClickAdButton();
-                    CoreManager.Instance.ShowRewardAd(HandleNoCommitionAdResult);
+                    CoreManager.Instance.ShowRewardAd(HandleNoCommissionAdResult);
                 });
             }
         }
@@ -1103,7 +1103,7 @@ public class InGameResult : MonoBehaviour {
 
         int viewerCount = GameManager.Instance.CurrentViewerCount;
         int remain = viewerCount;
-        int slider = totalViewerStart;
+        int sliderCount = totalViewerStart;
         float acceleration = 0f;
         int next = GetNextRewardSlotIndex ();
 
@@ -1118,7 +1118,7 @@ public class InGameResult : MonoBehaviour {
             amount = Mathf.Min(remain, amount);
 
             remain -= amount;
-            slider += amount;
+            sliderCount += amount;
 
             // Update viewer count.
             if (_txtRewardViewerCount != null) {
@@ -1127,7 +1127,7 @@ public class InGameResult : MonoBehaviour {
             }
 
             // Update slider.
-            float ratio = Mathf.Clamp01 (slider / (float)maxViewerCount);
+            float ratio = Mathf.Clamp01 (sliderCount / (float)maxViewerCount);
             float width = _kDefaultRewardGaugeSize.x * ratio;
             if (_rttrRewardGauge != null) {
                 _rttrRewardGauge.sizeDelta = new Vector2(width, _rttrRewardGauge.sizeDelta.y);
@@ -1137,11 +1137,11 @@ public class InGameResult : MonoBehaviour {
                 _rttrRewardSlider.anchoredPosition = new Vector2(width, ap.y);
             }
             if (_txtRewardSliderCount != null) {
-                _txtRewardSliderCount.SetText(slider.ToString("N0"));
+                _txtRewardSliderCount.SetText(sliderCount.ToString("N0"));
             }
 
             // Exceed reward threshold! Mark as achieved, every slot that this step passes.
-            while (CheckExceedProgressThreshold(next, slider)) {
+            while (CheckExceedProgressThreshold(next, sliderCount)) {
                 int idx = next;
                 next++;
 
@@ -1213,9 +1213,9 @@ public class InGameResult : MonoBehaviour {
     private void SendMyScore() {
         if (_wwwContainer == null) return;
 
-        // Get previous platform info.
-        Common.PlatformInfo prevInfo;
-        if (!CoreManager.Instance.GetCurrentPlatformInfo(out prevInfo)) {
+        // Get current platform info (includes this round).
+        Common.PlatformInfo currentInfo;
+        if (!CoreManager.Instance.GetCurrentPlatformInfo(out currentInfo)) {
             return;
         }
         
@@ -1226,7 +1226,7 @@ public class InGameResult : MonoBehaviour {
         _receiveRanking = false;
         // This reads platform info after ProcessPlatformProgress, unlike _prevPlatformInfo, so the
         // submitted score is the total that includes this round.
-        int score = prevInfo.TotalViewer;
+        int score = currentInfo.TotalViewer;
 
         _wwwContainer.Clear();
         _wwwContainer.Add("leaderboard", pdata.lb_name);
@@ -1571,7 +1571,7 @@ public class InGameResult : MonoBehaviour {
     /// Only a finished ad gives the commission back once and shows the original star total. When
     /// the ad is skipped or fails, the commission stays deducted, and the button stays hidden.
     /// </summary>
-    private void HandleNoCommitionAdResult(ShowResult result) {
+    private void HandleNoCommissionAdResult(ShowResult result) {
         switch (result)
         {
         case ShowResult.Finished:

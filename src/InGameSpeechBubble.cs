@@ -126,8 +126,8 @@ public class InGameSpeechBubble : ObjectPoolEntry
 			// a Script of 0 or 1 characters keeps the default width.
 			if (i > 0 && _rttr != null)
 			{
-				var txt_size = _txtScript.bounds;
-				float width = Mathf.Min(250.0f, txt_size.size.x + 70.0f);
+				var txt_bounds = _txtScript.bounds;
+				float width = Mathf.Min(250.0f, txt_bounds.size.x + 70.0f);
 				_rttr.sizeDelta = new Vector2(width, _rttr.sizeDelta.y);
 			}
 

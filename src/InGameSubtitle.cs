@@ -184,9 +184,9 @@ public class InGameSubtitle : InGameBase
 
 		// Range with ints excludes the upper bound, so this picks 1..TipCount. A TipCount of 0
 		// always yields 1.
-		int rand = Random.Range(1, TipCount + 1);
+		int tip_number = Random.Range(1, TipCount + 1);
 		sb.Length = 0;
-		sb.AppendFormat("Tips/tip_{0:D3}", rand);
+		sb.AppendFormat("Tips/tip_{0:D3}", tip_number);
 
 		string subtitle = ScriptLocalization.Get(sb.ToString());
 		Vector2 text_size = _txtSubtitle.GetPreferredValues(subtitle);

@@ -40,13 +40,13 @@ public class InGameTopBar : InGameBase
 		if ( user_name != null )
 			this._txtUserName = user_name.GetComponent< TextMeshProUGUI >( );
 
-		var star_animator = this.transform.Find( "Right/Star" );
-		if ( star_animator != null )
-			this._animatorStar = star_animator.GetComponent< Animator >( );
+		var star_panel = this.transform.Find( "Right/Star" );
+		if ( star_panel != null )
+			this._animatorStar = star_panel.GetComponent< Animator >( );
 
-		var like_animator = this.transform.Find( "Right/Like" );
-		if ( like_animator != null )
-			this._animatorLike = like_animator.GetComponent< Animator >( );
+		var like_panel = this.transform.Find( "Right/Like" );
+		if ( like_panel != null )
+			this._animatorLike = like_panel.GetComponent< Animator >( );
 
 		var star = this.transform.Find( "Right/Star/Count" );
 		if ( star != null )
@@ -195,8 +195,8 @@ public class InGameTopBar : InGameBase
 
 		// The step grows with the gap: with a gap of 200 at 60 fps, (200*7.5+10)/60 rounds to 25,
 		// plus 1, so 26 stars that frame.
-		var acceleration = ( ( float )( current_star - this._currentStar ) * 7.5f ) + 10.0f;
-		var variation = Mathf.RoundToInt( acceleration * Time.deltaTime );
+		var rate = ( ( float )( current_star - this._currentStar ) * 7.5f ) + 10.0f;
+		var variation = Mathf.RoundToInt( rate * Time.deltaTime );
 		// When the total falls, the Max keeps the shown count from going below the total.
 		if ( this._currentStar > current_star )
 			this._currentStar = Mathf.Max( current_star, ( this._currentStar + ( variation - this._kDefaultMoneyVariation ) ) );
@@ -216,8 +216,8 @@ public class InGameTopBar : InGameBase
 		if ( this._currentLike == current_like )
 			return;
 
-		var acceleration = ( ( float )( current_like - this._currentLike ) * 7.5f ) + 10.0f;
-		var variation = Mathf.RoundToInt( acceleration * Time.deltaTime );
+		var rate = ( ( float )( current_like - this._currentLike ) * 7.5f ) + 10.0f;
+		var variation = Mathf.RoundToInt( rate * Time.deltaTime );
 		if ( this._currentLike > current_like )
 			this._currentLike = Mathf.Max( current_like, ( this._currentLike + ( variation - this._kDefaultMoneyVariation ) ) );
 		else

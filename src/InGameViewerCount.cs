@@ -127,8 +127,8 @@ public class InGameViewerCount : InGameBase
 			return;
 
 		// Simulates increase of viewer count
-		var future = ( ( float )( viewer - this._currentViewerCount ) * 7.5f ) + 10.0f;
-		var increment = Mathf.RoundToInt( future * Time.deltaTime );
+		var rate = ( ( float )( viewer - this._currentViewerCount ) * 7.5f ) + 10.0f;
+		var increment = Mathf.RoundToInt( rate * Time.deltaTime );
 		if ( this._currentViewerCount > viewer )
 		{
 			var decrease = this._currentViewerCount + ( increment - this._kDefaultViewerVariation );

@@ -30,7 +30,7 @@ public class InGameViewerParticle : ObjectPoolEntry
 	private Image _imgIcon;
 
 	private PhaseType _phase;
-	private Vector2 _spredDirection;
+	private Vector2 _spreadDirection;
 	private float _acceleration;
 	private float _deceleration;
 	private float _spreadSpeed;
@@ -73,7 +73,7 @@ public class InGameViewerParticle : ObjectPoolEntry
 			this._acceleration += ( this._spreadAcceleration * Time.deltaTime );
 
 			var speed = this._spreadSpeed + this._acceleration;
-			var direction = this._spredDirection.normalized * ( speed * Time.deltaTime );
+			var direction = this._spreadDirection.normalized * ( speed * Time.deltaTime );
 			this._rttr.anchoredPosition += direction;
 
 			// After 0.25 s of spreading, the target is taken from the panel's current position in
@@ -97,7 +97,7 @@ public class InGameViewerParticle : ObjectPoolEntry
 
 			var value = this._acceleration * Time.deltaTime;
 			var speed_dec = ( Mathf.Max( 0.0f, 200.0f - this._deceleration ) * Time.deltaTime );
-			var spread_dir = this._spredDirection.normalized * speed_dec;
+			var spread_dir = this._spreadDirection.normalized * speed_dec;
 			var dest_dir = ( this._destination - ap ).normalized * value;
 			var distance = ( this._destination - ap ).magnitude;
 
@@ -125,7 +125,7 @@ public class InGameViewerParticle : ObjectPoolEntry
 	{
 		base.OnUsed( parent );
 		this._phase = PhaseType.Spread;
-		this._spredDirection = Random.insideUnitCircle;
+		this._spreadDirection = Random.insideUnitCircle;
 		this._acceleration = 0.0f;
 		this._deceleration = 0.0f;
 		this._timeElapsed = 0.0f;
@@ -157,12 +157,12 @@ public class InGameViewerParticle : ObjectPoolEntry
 		if ( this._rttrParent == null )
 			return Vector2.zero;
 
-		var sp = RectTransformUtility.WorldToScreenPoint( Camera.main, this.SourceLocation3D );
-		Vector2 lp = Vector2.zero;
-		if ( RectTransformUtility.ScreenPointToLocalPointInRectangle( this._rttrParent, sp, null, out lp ) == false )
+		var screen_position = RectTransformUtility.WorldToScreenPoint( Camera.main, this.SourceLocation3D );
+		Vector2 local_position = Vector2.zero;
+		if ( RectTransformUtility.ScreenPointToLocalPointInRectangle( this._rttrParent, screen_position, null, out local_position ) == false )
 			return Vector2.zero;
 
-		return lp + this._kInitialOffset;
+		return local_position + this._kInitialOffset;
 	}
 
 

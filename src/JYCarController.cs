@@ -19,7 +19,7 @@ public class JYCarController : ObjectPoolEntry
     private List<Material[]> _originalMaterials;
 
     private bool _explode;
-    private float _exlosionTimer;
+    private float _explosionTimer;
 
     protected override void Awake()
     {
@@ -34,9 +34,9 @@ public class JYCarController : ObjectPoolEntry
     {
         if (_explode)
         {
-            _exlosionTimer += Time.deltaTime;
+            _explosionTimer += Time.deltaTime;
 
-            if (_exlosionTimer > 1.5f) { ProcessDestroy(); }
+            if (_explosionTimer > 1.5f) { ProcessDestroy(); }
         }
     }
 
@@ -73,10 +73,10 @@ public class JYCarController : ObjectPoolEntry
         base.OnUsed(parent);
 
         _explode = false;
-        _exlosionTimer = 0.0f;
+        _explosionTimer = 0.0f;
 
         ChangeLayer("City Object");
-        ResetToOriginalMeterials();
+        ResetToOriginalMaterials();
 
         // Explosion
         EventManager.Instance.AddListener<EvntGameExplosion>(OnEvent);
@@ -147,7 +147,7 @@ public class JYCarController : ObjectPoolEntry
         }
     }
 
-    private void ResetToOriginalMeterials()
+    private void ResetToOriginalMaterials()
     {
         if (_renderers == null) { return; }
 
@@ -157,7 +157,7 @@ public class JYCarController : ObjectPoolEntry
         }
     }
 
-    private void ChangeLayerRecursivelry(Transform tr, int layer)
+    private void ChangeLayerRecursively(Transform tr, int layer)
     {
         if (tr == null) { return; }
 
@@ -168,7 +168,7 @@ public class JYCarController : ObjectPoolEntry
 
             child_trans.gameObject.layer = layer;
 
-            ChangeLayerRecursivelry(child_trans, layer);
+            ChangeLayerRecursively(child_trans, layer);
         }
     }
 
@@ -177,7 +177,7 @@ public class JYCarController : ObjectPoolEntry
         int layer = LayerMask.NameToLayer(layer_name);
         gameObject.layer = layer;
 
-        ChangeLayerRecursivelry(_transform, layer);
+        ChangeLayerRecursively(_transform, layer);
     }
 
     private void SendDestroyEvent()

@@ -163,13 +163,13 @@ public class LobbyDelivery : LobbyMenu
         }
         if (slot_info.SlotRectTransform != null && _rttrDetailedInformation != null)
         {
-            RectTransform last_trs = slot_info.SlotRectTransform;
-            RectTransform new_trs = _rttrDetailedInformation;
+            RectTransform slot_trs = slot_info.SlotRectTransform;
+            RectTransform panel_trs = _rttrDetailedInformation;
             // The panel takes the slot's x, converted into its parent's anchored space, but
             // keeps its own y, so it lines up under the hovered slot.
-            Vector2 last_pos = MathUtility.ConvertAnchoredPosition(last_trs, (RectTransform)new_trs.parent);
-            Vector2 new_pos = new Vector2(last_pos.x, new_trs.anchoredPosition.y);
-            _rttrDetailedInformation.anchoredPosition = new_pos;
+            Vector2 slot_pos = MathUtility.ConvertAnchoredPosition(slot_trs, (RectTransform)panel_trs.parent);
+            Vector2 panel_pos = new Vector2(slot_pos.x, panel_trs.anchoredPosition.y);
+            _rttrDetailedInformation.anchoredPosition = panel_pos;
         }
         string ability_1 = string.Empty;
         string ability_2 = string.Empty;
@@ -407,10 +407,10 @@ public class LobbyDelivery : LobbyMenu
                 {
                     info.NameText = name_trs.GetComponent<TextMeshProUGUI>();
                 }
-                Transform detailed_tss = slot_trs.Find("Detail");
-                if(detailed_tss != null)
+                Transform detailed_trs = slot_trs.Find("Detail");
+                if(detailed_trs != null)
                 {
-                    info.DetailedInfo = detailed_tss.gameObject;
+                    info.DetailedInfo = detailed_trs.gameObject;
                 }
                 _deliveryUISlots.Add(info);
             }
@@ -791,13 +791,13 @@ public class LobbyDelivery : LobbyMenu
         // end, so float drift in the loop never moves the layout.
         Vector2 destination = rttr.anchoredPosition;
         rttr.anchoredPosition += RewardSlotEnterOffset;
-        float decceleration = 0f;
+        float deceleration = 0f;
         while (Mathf.Abs(destination.y - rttr.anchoredPosition.y) > 0.1f)
         {
-            decceleration += RewardSlotEnterDecceleration * Time.deltaTime;
-            float speed = Mathf.Max(RewardSlotEnterMinSpeed, RewardSlotEnterSpeed - decceleration);
-            float mamount = speed * Time.deltaTime;
-            Vector2 pos = rttr.anchoredPosition + new Vector2(0f, mamount);
+            deceleration += RewardSlotEnterDecceleration * Time.deltaTime;
+            float speed = Mathf.Max(RewardSlotEnterMinSpeed, RewardSlotEnterSpeed - deceleration);
+            float move_amount = speed * Time.deltaTime;
+            Vector2 pos = rttr.anchoredPosition + new Vector2(0f, move_amount);
             // Movement is upward only. A positive y offset would start above the destination and
             // this clamp would snap it there in the first frame.
             pos.y = Mathf.Min(destination.y, pos.y);
@@ -917,15 +917,15 @@ public class LobbyDelivery : LobbyMenu
             _rollingCache.Add(i + 1);
         }
         float tick = 0.07f;
-        float elasped_time = 0f;
+        float elapsed_time = 0f;
         int roll_index = 0;
         int slot_index = 0;
         // Fast phase: 0.07s per step for 2.5s, about 36 steps, cycling through the unpicked slots.
         // If every slot were already picked the cache would be empty and indexing it would throw,
         // so this relies on PickDeliveryReward returning a negative index in that case.
-        while(elasped_time < 2.5f)
+        while(elapsed_time < 2.5f)
         {
-            elasped_time += tick;
+            elapsed_time += tick;
             slot_index = _rollingCache[roll_index];
             if (_txtDeliveryResult != null)
             {
@@ -1046,12 +1046,12 @@ public class LobbyDelivery : LobbyMenu
     }
 
     // 박스 순서 변경 진행도를 전달하는 이벤트
-    void SendRollIndexEvent(int roll_index)
+    void SendRollIndexEvent(int slot_index)
     {
         EvntLobbyDeliveryBoxRollIndex e = EventManager.Instance.GetEvent<EvntLobbyDeliveryBoxRollIndex>();
         if (e == null)
             return;
-        e.Index = roll_index;
+        e.Index = slot_index;
         EventManager.Instance.QueueEvent(e);
     }
 

@@ -50,7 +50,7 @@ public class LobbyMainMenu : MonoBehaviour
 
     private EventController _ec = null;
 
-    private Common.LobbyMenuType _currentLobbyMenutype;
+    private Common.LobbyMenuType _currentLobbyMenuType;
 
     private bool _needMovingMartFlashing = false;
 
@@ -142,15 +142,15 @@ public class LobbyMainMenu : MonoBehaviour
     {
         // Delivery, vehicle shop and studio count as sub menus. Garage, None and any other type
         // return false.
-        if (_currentLobbyMenutype.Equals(Common.LobbyMenuType.Delivery))
+        if (_currentLobbyMenuType.Equals(Common.LobbyMenuType.Delivery))
         {
             return true;
         }
-        if (_currentLobbyMenutype.Equals(Common.LobbyMenuType.VehicleShop))
+        if (_currentLobbyMenuType.Equals(Common.LobbyMenuType.VehicleShop))
         {
             return true;
         }
-        if (_currentLobbyMenutype.Equals(Common.LobbyMenuType.Studio))
+        if (_currentLobbyMenuType.Equals(Common.LobbyMenuType.Studio))
         {
             return true;
         }
@@ -188,7 +188,7 @@ public class LobbyMainMenu : MonoBehaviour
             _blockScreen.SetActive(true);
         }
 
-        _currentLobbyMenutype = current;
+        _currentLobbyMenuType = current;
 
         // The garage refreshes all badges and tutorials and brings in the menu panel. The sub
         // menus show the rarity table and bring in the back panel instead.

@@ -21,7 +21,7 @@ public class LobbyPlatform : MonoBehaviour
     private GameObject _background;
     private GameObject _gameStartText;
     private GameObject _entranceFee;
-    private GameObject _reedeemCircle;
+    private GameObject _redeemCircle;
     private GameObject _brandNewPlatformIcon;
 
     private RectTransform _rttrPanel;
@@ -131,10 +131,10 @@ public class LobbyPlatform : MonoBehaviour
             _txtEntranceFee = trEntranceFee.GetComponent<TextMeshProUGUI>();
         }
 
-        Transform trReedeemCircle = transform.Find("Panel/Game Start Button/Reedeem Circle");
-        if (trReedeemCircle != null)
+        Transform trRedeemCircle = transform.Find("Panel/Game Start Button/Reedeem Circle");
+        if (trRedeemCircle != null)
         {
-            _reedeemCircle = trReedeemCircle.gameObject;
+            _redeemCircle = trRedeemCircle.gameObject;
         }
 
         Transform trNewIcon = transform.Find("Panel/Platform Selection Button/New Icon");
@@ -143,7 +143,7 @@ public class LobbyPlatform : MonoBehaviour
             _brandNewPlatformIcon = trNewIcon.gameObject;
         }
 
-        InitializeMyRocords();
+        InitializeMyRecords();
         InitializeBasicInformation();
         InitializeProgressRewards();
         InitializeActionProgressInfo();
@@ -219,7 +219,7 @@ public class LobbyPlatform : MonoBehaviour
             _ctrlPlatformSelection.ShowPanel();
         }
 
-        SendSelctionWindowEvent(true);
+        SendSelectionWindowEvent(true);
     }
 
     public void HidePlatformSelectionWindow()
@@ -238,7 +238,7 @@ public class LobbyPlatform : MonoBehaviour
         // change it.
         UpdatePlatformSelectionButton();
 
-        SendSelctionWindowEvent(false);
+        SendSelectionWindowEvent(false);
     }
 
     /// <summary>
@@ -302,7 +302,7 @@ public class LobbyPlatform : MonoBehaviour
         }
     }
 
-    private void InitializeMyRocords()
+    private void InitializeMyRecords()
     {
         Transform trTxtViewerRecord = transform.Find("Panel/My Record/Viewer");
         if (trTxtViewerRecord != null)
@@ -399,11 +399,11 @@ public class LobbyPlatform : MonoBehaviour
             str_builder.Length = 0;
             str_builder.AppendFormat("{0}: {1:N0}", max_viewer_text, data.max_viewer);
 
-            float increment_rate_value = CoreManager.Instance.GetUserStatus(Common.UserStatusType.Viewer_Max_Count);
-            if (increment_rate_value > 0.0f)
+            float max_viewer_bonus_value = CoreManager.Instance.GetUserStatus(Common.UserStatusType.Viewer_Max_Count);
+            if (max_viewer_bonus_value > 0.0f)
             {
-                string increment_rate_text = " <size=-5><color=#00FF00>(+{0:N0})</color></size>";
-                str_builder.AppendFormat(increment_rate_text, increment_rate_value);
+                string max_viewer_bonus_text = " <size=-5><color=#00FF00>(+{0:N0})</color></size>";
+                str_builder.AppendFormat(max_viewer_bonus_text, max_viewer_bonus_value);
             }
             _txtMaxViewers.SetText(str_builder.ToString());
         }
@@ -419,12 +419,12 @@ public class LobbyPlatform : MonoBehaviour
             str_builder.Length = 0;
             str_builder.AppendFormat("{0}: {1}%", commission_text, data.commission);
 
-            float increment_rate_value = CoreManager.Instance.GetUserStatus(Common.UserStatusType.Commission_Decrement);
-            if (increment_rate_value > 0.0f)
+            float commission_decrement_value = CoreManager.Instance.GetUserStatus(Common.UserStatusType.Commission_Decrement);
+            if (commission_decrement_value > 0.0f)
             {
                 // The commission bonus is a decrement, so it is shown with a minus sign.
-                string increment_rate_text = " <size=-5><color=#00FF00>(-{0:F1}%)</color></size>";
-                str_builder.AppendFormat(increment_rate_text, increment_rate_value);
+                string commission_decrement_text = " <size=-5><color=#00FF00>(-{0:F1}%)</color></size>";
+                str_builder.AppendFormat(commission_decrement_text, commission_decrement_value);
             }
             _txtCommission.SetText(str_builder.ToString());
         }
@@ -1378,9 +1378,9 @@ public class LobbyPlatform : MonoBehaviour
     {
         bool redeem_progress = CoreManager.Instance.IsRedeemProgress;
 
-        if (_reedeemCircle != null)
+        if (_redeemCircle != null)
         {
-            _reedeemCircle.SetActive(redeem_progress);
+            _redeemCircle.SetActive(redeem_progress);
         }
 
         if (_gameStartText != null)
@@ -1435,7 +1435,7 @@ public class LobbyPlatform : MonoBehaviour
         EventManager.Instance.QueueEvent(lobby_platform_info_open);
     }
 
-    private void SendSelctionWindowEvent(bool open)
+    private void SendSelectionWindowEvent(bool open)
     {
         EvntLobbyPlatformSelectionWindow lobby_platform_selection_open = EventManager.Instance.GetEvent<EvntLobbyPlatformSelectionWindow>();
         if (lobby_platform_selection_open == null)

@@ -212,11 +212,11 @@ public class LobbyPlatformSelection : ScrollSelection
 
         // Only horizontal travel counts, measured from where the drag began. With the default
         // threshold of 20, a drag of +25 moves to the previous entry and -25 to the next.
-        float dt = _rttrContents.anchoredPosition.x - _draggingStartPosition.x;
+        float drag_distance = _rttrContents.anchoredPosition.x - _draggingStartPosition.x;
 
-        if (Mathf.Abs(dt) > RegionChangeThreshold)
+        if (Mathf.Abs(drag_distance) > RegionChangeThreshold)
         {
-            int entry_index = (dt > 0f) ? _currentEntryIndex - 1 : _currentEntryIndex + 1;
+            int entry_index = (drag_distance > 0f) ? _currentEntryIndex - 1 : _currentEntryIndex + 1;
 
             // At the first or last region the drag is ignored. No wrap-around happens and
             // _changedRegionOnDragging stays false.
@@ -389,11 +389,11 @@ public class LobbyPlatformSelection : ScrollSelection
 
     private void UpdateRegionTitle()
     {
-        GameObject next = GetCurrentEntry();
-        if (next == null)
+        GameObject current_entry = GetCurrentEntry();
+        if (current_entry == null)
             return;
 
-        PlatformRegion pr = next.GetComponent<PlatformRegion>();
+        PlatformRegion pr = current_entry.GetComponent<PlatformRegion>();
         if (pr == null)
             return;
 
@@ -511,8 +511,8 @@ public class LobbyPlatformSelection : ScrollSelection
         {
             acceleration += PlatformInfoPanelAcc * Time.deltaTime;
 
-            float dt = (PlatformInfoPanelSpeed + acceleration) * Time.deltaTime;
-            position.y = Mathf.Clamp((position.y + dt), start.y, dest.y);
+            float amount = (PlatformInfoPanelSpeed + acceleration) * Time.deltaTime;
+            position.y = Mathf.Clamp((position.y + amount), start.y, dest.y);
 
             _rttrPlatformInfoPanel.anchoredPosition = position;
 
@@ -808,18 +808,18 @@ public class LobbyPlatformSelection : ScrollSelection
             else
             {
                 // error check
-                var current_program = GameLogicUtility.CalculateRegionUnlockConditionCount(category, int_1, string_1);
+                var current_progress = GameLogicUtility.CalculateRegionUnlockConditionCount(category, int_1, string_1);
 
                 sb.Length = 0;
-                if (current_program >= int_1)
+                if (current_progress >= int_1)
                 {
                     sb.AppendFormat("<#fe5e01>{0:N0}</color>/{1:N0}", int_1, int_1);
                 }
                 else
                 {
-                    if (current_program > 0)
-                         sb.AppendFormat("<#fe5e01>{0:N0}</color>/{1:N0}", current_program, int_1);
-                    else sb.AppendFormat("0/{1:N0}", current_program, int_1);
+                    if (current_progress > 0)
+                         sb.AppendFormat("<#fe5e01>{0:N0}</color>/{1:N0}", current_progress, int_1);
+                    else sb.AppendFormat("0/{1:N0}", current_progress, int_1);
                 }
 
                 strCount = sb.ToString();
@@ -862,18 +862,18 @@ public class LobbyPlatformSelection : ScrollSelection
             else
             {
                 // error check
-                var current_program = GameLogicUtility.CalculateRegionUnlockConditionCount(category, int_1, string_1);
+                var current_progress = GameLogicUtility.CalculateRegionUnlockConditionCount(category, int_1, string_1);
 
                 sb.Length = 0;
-                if (current_program >= int_1)
+                if (current_progress >= int_1)
                 {
                     sb.AppendFormat("<#fe5e01>{0:N0}</color>/{1:N0}", int_1, int_1);
                 }
                 else
                 {
-                    if (current_program > 0)
-                        sb.AppendFormat("<#fe5e01>{0:N0}</color>/{1:N0}", current_program, int_1);
-                    else sb.AppendFormat("0/{1:N0}", current_program, int_1);
+                    if (current_progress > 0)
+                        sb.AppendFormat("<#fe5e01>{0:N0}</color>/{1:N0}", current_progress, int_1);
+                    else sb.AppendFormat("0/{1:N0}", current_progress, int_1);
                 }
                 
                 strCount = sb.ToString();
@@ -916,18 +916,18 @@ public class LobbyPlatformSelection : ScrollSelection
             else
             {
                 // error check
-                var current_program = GameLogicUtility.CalculateRegionUnlockConditionCount(category, int_1, string_1);
+                var current_progress = GameLogicUtility.CalculateRegionUnlockConditionCount(category, int_1, string_1);
 
                 sb.Length = 0;
-                if (current_program >= int_1)
+                if (current_progress >= int_1)
                 {
                     sb.AppendFormat("<#fe5e01>{0:N0}</color>/{1:N0}", int_1, int_1);
                 }
                 else
                 {
-                    if (current_program > 0)
-                        sb.AppendFormat("<#fe5e01>{0:N0}</color>/{1:N0}", current_program, int_1);
-                    else sb.AppendFormat("0/{1:N0}", current_program, int_1);
+                    if (current_progress > 0)
+                        sb.AppendFormat("<#fe5e01>{0:N0}</color>/{1:N0}", current_progress, int_1);
+                    else sb.AppendFormat("0/{1:N0}", current_progress, int_1);
                 }
                 
                 strCount = sb.ToString();

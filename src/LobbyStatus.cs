@@ -46,15 +46,15 @@ public class LobbyStatus : MonoBehaviour
     {
         // Children are looked up by path, so renaming or moving a node in the prefab silently
         // disables that part of the panel.
-        var obj = transform.Find("Panel");
-        if( obj != null )
+        var tr = transform.Find("Panel");
+        if( tr != null )
         {
-            _panel = obj.gameObject;
+            _panel = tr.gameObject;
         }
-        obj = transform.Find("Background");
-        if( obj != null )
+        tr = transform.Find("Background");
+        if( tr != null )
         {
-            _background = obj.gameObject;
+            _background = tr.gameObject;
         }
 
         // These only cache references. Values are filled in ShowPanel, so data that changes while
@@ -64,7 +64,7 @@ public class LobbyStatus : MonoBehaviour
         InitializeActionProgressPanel();
         InitializeLikePanel();
         InitializeVehiclePanel();
-        InitializeCurrentVehicle();
+        InitializeCurrentSelections();
     }
 
     /// <summary>
@@ -119,10 +119,10 @@ public class LobbyStatus : MonoBehaviour
 
     private void InitializeCommissionPanel()
     {
-        var obj = transform.Find("Panel/Status/Commission/Decrement/Count");
-        if( obj != null )
+        var tr = transform.Find("Panel/Status/Commission/Decrement/Count");
+        if( tr != null )
         {
-            _txtCommission = obj.GetComponent<TextMeshProUGUI>();
+            _txtCommission = tr.GetComponent<TextMeshProUGUI>();
         }
     }
 
@@ -148,25 +148,25 @@ public class LobbyStatus : MonoBehaviour
 
     private void InitializeViewersPanel()
     {
-        var obj = transform.Find("Panel/Status/Viewer/Initial Count/Count");
-        if( obj != null )
+        var tr = transform.Find("Panel/Status/Viewer/Initial Count/Count");
+        if( tr != null )
         {
-            _txtInitialViewerCount = obj.GetComponent<TextMeshProUGUI>();
+            _txtInitialViewerCount = tr.GetComponent<TextMeshProUGUI>();
         }
-        obj = transform.Find("Panel/Status/Viewer/Max Count/Count");
-        if( obj != null )
+        tr = transform.Find("Panel/Status/Viewer/Max Count/Count");
+        if( tr != null )
         {
-            _txtMaxViewerCount = obj.GetComponent<TextMeshProUGUI>();
+            _txtMaxViewerCount = tr.GetComponent<TextMeshProUGUI>();
         }
-        obj = transform.Find("Panel/Status/Viewer/Initial Increment/Count");
-        if( obj != null )
+        tr = transform.Find("Panel/Status/Viewer/Initial Increment/Count");
+        if( tr != null )
         {
-            _txtViewerInitialIncrement = obj.GetComponent<TextMeshProUGUI>();
+            _txtViewerInitialIncrement = tr.GetComponent<TextMeshProUGUI>();
         }
-        obj = transform.Find("Panel/Status/Viewer/Base Increment/Count");
-        if( obj != null )
+        tr = transform.Find("Panel/Status/Viewer/Base Increment/Count");
+        if( tr != null )
         {
-            _txtViewerIncrement = obj.GetComponent<TextMeshProUGUI>();
+            _txtViewerIncrement = tr.GetComponent<TextMeshProUGUI>();
         }
     }
 
@@ -241,20 +241,20 @@ public class LobbyStatus : MonoBehaviour
             return;
         }
 
-        var obj = targetPanel.Find("Positive Increment/Count");
-        if( obj != null )
+        var tr = targetPanel.Find("Positive Increment/Count");
+        if( tr != null )
         {
-            _txtAPPositive = obj.GetComponent<TextMeshProUGUI>();
+            _txtAPPositive = tr.GetComponent<TextMeshProUGUI>();
         }
-        obj = targetPanel.Find("Level Up Reward Increment/Count");
-        if( obj != null )
+        tr = targetPanel.Find("Level Up Reward Increment/Count");
+        if( tr != null )
         {
-            _txtAPLevelUpRewardIncrement = obj.GetComponent<TextMeshProUGUI>();
+            _txtAPLevelUpRewardIncrement = tr.GetComponent<TextMeshProUGUI>();
         }
-        obj = targetPanel.Find("Condition Increment/Count");
-        if( obj != null )
+        tr = targetPanel.Find("Condition Increment/Count");
+        if( tr != null )
         {
-            _txtAPConditionIncrement = obj.GetComponent<TextMeshProUGUI>();
+            _txtAPConditionIncrement = tr.GetComponent<TextMeshProUGUI>();
         }
     }
 
@@ -298,15 +298,15 @@ public class LobbyStatus : MonoBehaviour
 
     private void InitializeLikePanel()
     {
-        var obj = transform.Find("Panel/Status/Like/Income Increment/Count");
-        if( obj != null )
+        var tr = transform.Find("Panel/Status/Like/Income Increment/Count");
+        if( tr != null )
         {
-            _txtLikeIncomeIncrement = obj.GetComponent<TextMeshProUGUI>();
+            _txtLikeIncomeIncrement = tr.GetComponent<TextMeshProUGUI>();
         }
-        obj = transform.Find("Panel/Status/Like/Result Bonus/Count");
-        if( obj != null )
+        tr = transform.Find("Panel/Status/Like/Result Bonus/Count");
+        if( tr != null )
         {
-            _txtLikeResultBonus = obj.GetComponent<TextMeshProUGUI>();
+            _txtLikeResultBonus = tr.GetComponent<TextMeshProUGUI>();
         }
     }
 
@@ -344,40 +344,40 @@ public class LobbyStatus : MonoBehaviour
             return;
         }
 
-        var obj = targetPanel.Find("Damage Increment/Count");
-        if( obj != null )
+        var tr = targetPanel.Find("Damage Increment/Count");
+        if( tr != null )
         {
-            _txtVehicleDamageIncrement = obj.GetComponent<TextMeshProUGUI>();
+            _txtVehicleDamageIncrement = tr.GetComponent<TextMeshProUGUI>();
         }
-        obj = targetPanel.Find("Damage Decrement/Count");
-        if( obj != null )
+        tr = targetPanel.Find("Damage Decrement/Count");
+        if( tr != null )
         {
-            _txtVehicleDamageDecrement = obj.GetComponent<TextMeshProUGUI>();
+            _txtVehicleDamageDecrement = tr.GetComponent<TextMeshProUGUI>();
         }
-        obj = targetPanel.Find("HP Max/Count");
-        if( obj != null )
+        tr = targetPanel.Find("HP Max/Count");
+        if( tr != null )
         {
-            _txtVehicleHPMax = obj.GetComponent<TextMeshProUGUI>();
+            _txtVehicleHPMax = tr.GetComponent<TextMeshProUGUI>();
         }
-        obj = targetPanel.Find("HP Regeneration/Count");
-        if( obj != null )
+        tr = targetPanel.Find("HP Regeneration/Count");
+        if( tr != null )
         {
-            _txtVehicleHPRegeneration = obj.GetComponent<TextMeshProUGUI>();
+            _txtVehicleHPRegeneration = tr.GetComponent<TextMeshProUGUI>();
         }
-        obj = targetPanel.Find("Skill Max/Count");
-        if( obj != null )
+        tr = targetPanel.Find("Skill Max/Count");
+        if( tr != null )
         {
-            _txtVehicleSkillMax = obj.GetComponent<TextMeshProUGUI>();
+            _txtVehicleSkillMax = tr.GetComponent<TextMeshProUGUI>();
         }
-        obj = targetPanel.Find("Skill Duration/Count");
-        if( obj != null )
+        tr = targetPanel.Find("Skill Duration/Count");
+        if( tr != null )
         {
-            _txtVehicleSkillDuration = obj.GetComponent<TextMeshProUGUI>();
+            _txtVehicleSkillDuration = tr.GetComponent<TextMeshProUGUI>();
         }
-        obj = targetPanel.Find("Skill Regeneration/Count");
-        if( obj != null )
+        tr = targetPanel.Find("Skill Regeneration/Count");
+        if( tr != null )
         {
-            _txtVehicleSkillRegeneration = obj.GetComponent<TextMeshProUGUI>();
+            _txtVehicleSkillRegeneration = tr.GetComponent<TextMeshProUGUI>();
         }
     }
 
@@ -475,17 +475,17 @@ public class LobbyStatus : MonoBehaviour
 
     // -----------------------------------------------------------------------------------
 
-    private void InitializeCurrentVehicle()
+    private void InitializeCurrentSelections()
     {
-        var obj = transform.Find("Panel/Current Selections/Platform");
-        if( obj != null)
+        var tr = transform.Find("Panel/Current Selections/Platform");
+        if( tr != null)
         {
-            _imgPlatformIcon = obj.GetComponent<Image>();
+            _imgPlatformIcon = tr.GetComponent<Image>();
         }
-        obj = transform.Find("Panel/Current Selections/Vehicle");
-        if( obj != null)
+        tr = transform.Find("Panel/Current Selections/Vehicle");
+        if( tr != null)
         {
-            _imgVehicleIcon = obj.GetComponent<Image>();
+            _imgVehicleIcon = tr.GetComponent<Image>();
         }
     }
 

@@ -30,26 +30,26 @@ public class LobbyUserName : MonoBehaviour
 
     private void Awake()
     {
-        var obj = transform.Find("Panel");
-        if( obj != null )
+        var tr = transform.Find("Panel");
+        if( tr != null )
         {
-            _panel = obj.gameObject;
+            _panel = tr.gameObject;
         }
-        obj = transform.Find("Background");
-        if( obj != null )
+        tr = transform.Find("Background");
+        if( tr != null )
         {
-            _background = obj.gameObject;
+            _background = tr.gameObject;
         }
-        obj = transform.Find("Background/Waiting Circle");
-        if( obj != null )
+        tr = transform.Find("Background/Waiting Circle");
+        if( tr != null )
         {
-            _waitingCircle = obj.gameObject;
+            _waitingCircle = tr.gameObject;
         }
 
-        obj = transform.Find("Panel/Input");
-        if( obj != null )
+        tr = transform.Find("Panel/Input");
+        if( tr != null )
         {
-            _inputUserName = obj.GetComponent<TMP_InputField>();
+            _inputUserName = tr.GetComponent<TMP_InputField>();
             if( _inputUserName != null )
             {
                 // This selects the email keyboard layout on touch devices. It does not validate

@@ -47,15 +47,15 @@ public class LobbyVehicleDeliveryBubble : MonoBehaviour
             // Child names are 1-based while array indices are 0-based, so slot i is found at
             // "Entries/{i+1}".
             sb.AppendFormat("Entries/{0}", i+1);
-            var obj = transform.Find(sb.ToString());
-            if( obj == null )
+            var tr = transform.Find(sb.ToString());
+            if( tr == null )
             {
                 // A missing entry leaves a null element, so code using these arrays must check
                 // each element for null.
                 continue;
             }
 
-            _imgRarityBackgrounds[i] = obj.GetComponent<Image>();
+            _imgRarityBackgrounds[i] = tr.GetComponent<Image>();
         }
     }
 
@@ -74,13 +74,13 @@ public class LobbyVehicleDeliveryBubble : MonoBehaviour
         {
             sb.Length = 0;
             sb.AppendFormat("Entries/{0}/Icon", i+1);
-            var obj = transform.Find(sb.ToString());
-            if( obj == null )
+            var tr = transform.Find(sb.ToString());
+            if( tr == null )
             {
                 continue;
             }
 
-            _imgVehicleIcons[i] = obj.GetComponent<Image>();
+            _imgVehicleIcons[i] = tr.GetComponent<Image>();
         }
     }
 
@@ -99,13 +99,13 @@ public class LobbyVehicleDeliveryBubble : MonoBehaviour
         {
             sb.Length = 0;
             sb.AppendFormat("Entries/{0}/Rarity", i+1);
-            var obj = transform.Find(sb.ToString());
-            if( obj == null )
+            var tr = transform.Find(sb.ToString());
+            if( tr == null )
             {
                 continue;
             }
 
-            _txtVehicleRarities[i] = obj.GetComponent<TextMeshProUGUI>();
+            _txtVehicleRarities[i] = tr.GetComponent<TextMeshProUGUI>();
         }
     }
 

@@ -668,7 +668,7 @@ public class LobbyVehicleShop : LobbyMenu
 		
 		float timeElapsed = 0.0f;
 		float duration = 2.0f;
-		int defv = 5;
+		int defaultVariation = 5;
 
 		const float kStartScale = 0.7f;
 		const float kExpandScale = 1.4f;
@@ -746,18 +746,18 @@ public class LobbyVehicleShop : LobbyMenu
 				{
 					deceleration += Time.deltaTime * 80.0f;
 					
-					float step1 = Mathf.Max(40.0f - deceleration, 25.0f) * Time.deltaTime;
-					float step2 = step1;
+					float rise = Mathf.Max(40.0f - deceleration, 25.0f) * Time.deltaTime;
+					float clampedRise = rise;
 					
-					if(step1 > kMoveDistance - moveDistance)
+					if(rise > kMoveDistance - moveDistance)
 					{
-						step2 = kMoveDistance - moveDistance;
+						clampedRise = kMoveDistance - moveDistance;
 					}
-					moveDistance += step1;
+					moveDistance += rise;
 					
 					if(info.RttrVariation != null)
 					{
-						info.RttrVariation.anchoredPosition += new Vector2(0.0f, step2);
+						info.RttrVariation.anchoredPosition += new Vector2(0.0f, clampedRise);
 					}
 				}
 			}
@@ -780,24 +780,24 @@ public class LobbyVehicleShop : LobbyMenu
 
 			if(current != to)
 			{
-				// The per-second rate grows with the remaining gap (gap * 3.5 + 5), and defv adds
-				// a fixed 5 per frame. For example, with a gap of 100 at 60 fps, the increment is
+				// The per-second rate grows with the remaining gap (gap * 3.5 + 5), and
+				// defaultVariation adds a fixed 5 per frame. For example, with a gap of 100 at 60 fps, the increment is
 				// round(355/60) = 6, so the count advances about 11 per frame.
-				float progress = (to - current) * 3.5f + 5.0f;
-				int increment = Mathf.RoundToInt(progress * Time.deltaTime);
+				float rate = (to - current) * 3.5f + 5.0f;
+				int increment = Mathf.RoundToInt(rate * Time.deltaTime);
 
 				// This branch is reached only when the weight fell. Here increment is at most 0
-				// because progress is negative, so the value steps down by at least 5 per frame
+				// because rate is negative, so the value steps down by at least 5 per frame
 				// and is floored at to, as the rising count is capped at it.
 				if(current > to)
 				{
-					current = Mathf.Max(to, current + (increment - defv));
+					current = Mathf.Max(to, current + (increment - defaultVariation));
 				}
 				else
 				{
 					// The Min clamp makes the rising count land exactly on to, after which the
 					// current != to check stops further updates.
-					current = Mathf.Min(to, current + (increment + defv));
+					current = Mathf.Min(to, current + (increment + defaultVariation));
 				}
 				
 				if(info.TxtScore != null)

@@ -45,14 +45,14 @@ public class NearMissController : ObjectPoolEntry {
 
         // Position is converted into the 3D canvas rect with a null camera, which suits a
         // screen-space overlay canvas.
-        var rttr_canvas_2d = UIManager.Instance.RttrCanvas3D;
-        if (rttr_canvas_2d == null) {
+        var rttr_canvas_3d = UIManager.Instance.RttrCanvas3D;
+        if (rttr_canvas_3d == null) {
             return;
         }
 
         var screen_position = RectTransformUtility.WorldToScreenPoint(Camera.main, this.Position);
         Vector2 local_position = Vector2.zero;
-        if (RectTransformUtility.ScreenPointToLocalPointInRectangle(rttr_canvas_2d, screen_position, null, out local_position) == false) {
+        if (RectTransformUtility.ScreenPointToLocalPointInRectangle(rttr_canvas_3d, screen_position, null, out local_position) == false) {
             return;
         }
 

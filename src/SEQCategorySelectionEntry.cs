@@ -140,14 +140,14 @@ public class SEQCategorySelectionEntry : SelectionEntry,
 	private void SendSelectionEvent()
 	{
 		// If no event instance is available, the tap is dropped silently.
-		EvntInputSelectSEQCategory cpEvent = EventManager.Instance.GetEvent<EvntInputSelectSEQCategory>();
-		if (cpEvent == null)
+		EvntInputSelectSEQCategory selectionEvent = EventManager.Instance.GetEvent<EvntInputSelectSEQCategory>();
+		if (selectionEvent == null)
 		{
 			return;
 		}
 
-		cpEvent.Type = SEQType;
-		EventManager.Instance.QueueEvent(cpEvent);
+		selectionEvent.Type = SEQType;
+		EventManager.Instance.QueueEvent(selectionEvent);
 	}
 	#endregion
 

@@ -356,8 +356,8 @@ public abstract class ScrollSelection : MonoBehaviour {
                 // Example: viewport 1000 wide, entry at x 800, Offset.x 200 gives 500 - (800 +
                 // 100) = -400, within the clamp range of [-(contents - 1000), 0].
                 var goal_x = (this._rttrSelection.rect.width * 0.5f) - (ap.x + this.Offset.x * 0.5f);
-                var min_x = Mathf.Max(0f, contents_rect.width - this._rttrSelection.rect.width);
-                current_contents_pos.x = Mathf.Clamp(goal_x, -min_x, 0f);
+                var max_x = Mathf.Max(0f, contents_rect.width - this._rttrSelection.rect.width);
+                current_contents_pos.x = Mathf.Clamp(goal_x, -max_x, 0f);
             }
         }
 

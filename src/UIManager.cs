@@ -120,7 +120,7 @@ public class UIManager : MonoBehaviour
 
     private ImageColorChanger _iccDanger = null;
     
-    // Loading Scren
+    // Loading Screen
     private GameObject _loadingScreen = null;
     
     // Menu controller
@@ -319,8 +319,8 @@ public class UIManager : MonoBehaviour
         // 튜토리얼 진행중이라면 비활성화
         if (Input.GetKeyDown(KeyCode.Escape) && phase.Equals(GamePhaseType.Lobby))
         {
-            // Flag
-            bool flag = false;
+            // Whether the exit dialogue is shown
+            bool show_exit_dialogue = false;
 
             // 확인이 필요한 튜토리얼
             UserBehaviourCheckType check_type = UserBehaviourCheckType.Tutorial_Lobby_Ready;
@@ -328,33 +328,33 @@ public class UIManager : MonoBehaviour
             // 게임 시작 중
             if (CoreManager.Instance.IsGameStartProgress)
             {
-                flag = false;
+                show_exit_dialogue = false;
             }
             // 로비로 돌아가는 중
             else if(CoreManager.Instance.IsReturnToLobbyProgress)
             {
-                flag = false;
+                show_exit_dialogue = false;
             }
             // 튜토리얼 진행중
             else if (IsTutorialInProgress())
             {
-                flag = false;
+                show_exit_dialogue = false;
             }
             // 튜토리얼을 아직 완료하지 않은 경우
             else if (!CoreManager.Instance.IsDoneUserBehaviour(check_type))
             {
-                flag = false;
+                show_exit_dialogue = false;
             }
             else if (_ctrlLobbyShop != null && _ctrlLobbyShop.IAPInProgress)
             {
-                flag = false;
+                show_exit_dialogue = false;
             }
             else if (_ctrlLobbyOption != null && _ctrlLobbyOption.CouponInProgress)
             {
-                flag = false;
+                show_exit_dialogue = false;
             }
             // 대화상자가 떠 있는 경우
-            else if (IsOpendDialogue())
+            else if (IsOpenedDialogue())
             {
                 CloseDialogueForEscape();
             }
@@ -365,7 +365,7 @@ public class UIManager : MonoBehaviour
             // 지갑이 펼쳐지지 않은 경우
             else if(_ctrlLobbyMainMenu != null && !_ctrlLobbyMainMenu.ActivatedMoneyPanel)
             {
-                flag = false;
+                show_exit_dialogue = false;
             }
             // 옵션이 떠 있는 경우
             else if (_ctrlLobbyOption != null && _ctrlLobbyOption.IsOpenPanel())
@@ -395,10 +395,10 @@ public class UIManager : MonoBehaviour
             // 궂이 창을 닫을 필요가 없는 경우
             else
             {
-                flag = true;
+                show_exit_dialogue = true;
             }
 
-            if (flag)
+            if (show_exit_dialogue)
             {
                 string message = ScriptLocalization.Get("Common/game_exit_message");
             	// Data is saved before quitting, so progress made since the last save is kept.
@@ -837,13 +837,13 @@ public class UIManager : MonoBehaviour
         // never goes below zero. Example: rarity 1 reads slot 0, rarity 3 reads slot 2, and rarity
         // 0 also reads slot 0. An index past the end of the array returns false and leaves the
         // default FlashingInfo in the out parameter.
-        int iter = Mathf.Max(0, (int)rarity - 1);
+        int flashing_index = Mathf.Max(0, (int)rarity - 1);
 
-        if(StudioFlashings.Length <= 0 || StudioFlashings.Length <= iter){
+        if(StudioFlashings.Length <= 0 || StudioFlashings.Length <= flashing_index){
             return false;
         }
 
-        flashing_info = StudioFlashings[iter];
+        flashing_info = StudioFlashings[flashing_index];
 
         return true;
     }
@@ -1189,7 +1189,7 @@ public class UIManager : MonoBehaviour
         }
     }
 
-    public bool IsOpendDialogue()
+    public bool IsOpenedDialogue()
     {
         return _ctrlModalPanel != null && _ctrlModalPanel.IsOpenedDialogue();
     }
@@ -1367,10 +1367,10 @@ public class UIManager : MonoBehaviour
         // In Game Over 이미지를 렌더링
         RenderTexture texture = Resources.Load<RenderTexture>("Textures/GameOver");
         if(texture != null){
-            Camera tmpCamera = CoreManager.Instance.GameCamera;
-            if(tmpCamera != null){
-                tmpCamera.targetTexture = texture;
-                tmpCamera.Render();
+            Camera gameCamera = CoreManager.Instance.GameCamera;
+            if(gameCamera != null){
+                gameCamera.targetTexture = texture;
+                gameCamera.Render();
                 
                 // The copied region is fixed at 512 by 295 pixels, read from the GameOver render
                 // texture. Nothing else in this method uses the Texture2D after the pixels are
@@ -1380,7 +1380,7 @@ public class UIManager : MonoBehaviour
                 image_2d.ReadPixels(new Rect(0.0f, 0.0f, 512.0f, 295.0f), 0, 0);
                 // The camera's target and the active render texture are reset, so later frames
                 // draw to the screen again.
-                tmpCamera.targetTexture = null;
+                gameCamera.targetTexture = null;
                 RenderTexture.active = null;
                 Destroy(image_2d);
             }
@@ -1396,9 +1396,9 @@ public class UIManager : MonoBehaviour
             _ctrlIngameResult.StartProcess();
         }
 
-        var tmp_camera_ctrl = CoreManager.Instance.GameCameraController;
-        if(tmp_camera_ctrl != null){
-            tmp_camera_ctrl.StopCamera();
+        var camera_ctrl = CoreManager.Instance.GameCameraController;
+        if(camera_ctrl != null){
+            camera_ctrl.StopCamera();
         }
     }
     
@@ -1424,9 +1424,9 @@ public class UIManager : MonoBehaviour
             }
         }
 
-        var tfDagerOutline = _trCanvas.Find("InGame/Outlines/Danger Outline");
-        if(tfDagerOutline != null){
-            _dangerOutline = tfDagerOutline.gameObject;
+        var tfDangerOutline = _trCanvas.Find("InGame/Outlines/Danger Outline");
+        if(tfDangerOutline != null){
+            _dangerOutline = tfDangerOutline.gameObject;
             if(_dangerOutline != null){
                 _iccDanger = _dangerOutline.GetComponent<ImageColorChanger>();
             }
@@ -1502,7 +1502,7 @@ public class UIManager : MonoBehaviour
         ctrlMoney.Reward = amount;
         ctrlMoney.Grade = grade;
         ctrlMoney.SourceLocation3D = location_3d;
-        ctrlMoney.SpredDirection = Random.insideUnitCircle;
+        ctrlMoney.SpreadDirection = Random.insideUnitCircle;
         ctrlMoney.OnUsed(_rttrParticles);
         rttrMoney.localScale = Vector3.one;
     }
@@ -1526,7 +1526,7 @@ public class UIManager : MonoBehaviour
         ctrlMoney.Reward = amount;
         ctrlMoney.Grade = grade;
         ctrlMoney.SourceLocation2D = location_2d;
-        ctrlMoney.SpredDirection = Random.insideUnitCircle;
+        ctrlMoney.SpreadDirection = Random.insideUnitCircle;
         ctrlMoney.OnUsed(_rttrParticles);
         rttrMoney.localScale = Vector3.one;
     }
@@ -1812,7 +1812,7 @@ public class UIManager : MonoBehaviour
     /// stays fully opaque for 1.4 seconds of unscaled time, then fades out over 0.5 seconds of
     /// scaled time.
     /// </summary>
-    IEnumerator DamagedOutlineProces(int damage)
+    IEnumerator DamagedOutlineProcess(int damage)
     {
         if(damage >= 0){
             yield break;
@@ -2152,8 +2152,8 @@ public class UIManager : MonoBehaviour
     private void OnEvent(EvntPlayerUpdateHealth e)
     {
         if(e.Variation < 0){
-            StopCoroutine("DamagedOutlineProces");
-            StartCoroutine("DamagedOutlineProces", e.Variation);
+            StopCoroutine("DamagedOutlineProcess");
+            StartCoroutine("DamagedOutlineProcess", e.Variation);
         }
 
         // Activated is checked so the danger effect starts or stops only when health crosses 30.
