@@ -260,8 +260,7 @@ public class GUIResult : MonoBehaviour
 
         //보상 : 최종 좋아요 갯수 산정
         int original_like_count = GameManager.Instance.CurrentLikeCount;
-        UserStatusType stype = UserStatusType.Like_Result_Bonus;
-        float viewer_bonus_stat = CoreManager.Instance.GetUserStatus(stype);
+        float viewer_bonus_stat = CoreManager.Instance.GetUserStatus(UserStatusType.Like_Result_Bonus);
         // Bonus is a percentage of viewers, rounded up so any nonzero rate gives at least one
         // like; e.g. 1,234 viewers at 2.5% gives ceil(30.85) = 31.
         int like_bonus = Mathf.CeilToInt(view_count * (viewer_bonus_stat * 0.01f));

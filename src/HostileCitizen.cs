@@ -162,9 +162,7 @@ public class HostileCitizen : Citizen
                 else { return; }
             }
 
-            Vector3 relative_velocity = e.RelativeVelocity;
-
-            damage = GameLogicUtility.CalculateVehicleCrashDamage(vehicle_rigidbody.mass, target_rigidbody.mass, relative_velocity);
+            damage = GameLogicUtility.CalculateVehicleCrashDamage(vehicle_rigidbody.mass, target_rigidbody.mass, e.RelativeVelocity);
             // Small bumps are zeroed, e.g. a computed 9 does no damage while 10 applies in full.
             damage = (damage >= 10) ? damage : 0; // Ignore damage less than 10.
         }

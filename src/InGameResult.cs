@@ -177,8 +177,7 @@ public class InGameResult : MonoBehaviour {
         int finalStarCount = Mathf.Max (0, _originalStarCount - _starCommission);
 
         int likeCount = GameManager.Instance.CurrentLikeCount;
-        Common.UserStatusType stype = Common.UserStatusType.Like_Result_Bonus;
-        float viewerBonus = CoreManager.Instance.GetUserStatus(stype);
+        float viewerBonus = CoreManager.Instance.GetUserStatus(Common.UserStatusType.Like_Result_Bonus);
         // The like bonus is rounded up. For example, 1,234 viewers at a 2.5% status value gives
         // ceil(30.85) = 31 extra likes.
         int likeBonus = Mathf.CeilToInt (viewerCount * (viewerBonus * 0.01f));
@@ -538,8 +537,7 @@ public class InGameResult : MonoBehaviour {
     private void UpdateLikeDetail() {
         var sb = ResourceManager.Instance.StringBuilder;
         int likeCount = GameManager.Instance.CurrentLikeCount;
-        Common.UserStatusType stype = Common.UserStatusType.Like_Result_Bonus;
-        float viewerBonus = CoreManager.Instance.GetUserStatus(stype);
+        float viewerBonus = CoreManager.Instance.GetUserStatus(Common.UserStatusType.Like_Result_Bonus);
 
         // Show detail panel.
         if (_resultLikeDetail != null) _resultLikeDetail.SetActive(true);
@@ -657,8 +655,7 @@ public class InGameResult : MonoBehaviour {
     private IEnumerator ResultLikeCountProcess() {
         int viewerCount = GameManager.Instance.CurrentViewerCount;
         int originalLikeCount = GameManager.Instance.CurrentLikeCount;
-        Common.UserStatusType stype = Common.UserStatusType.Like_Result_Bonus;
-        float viewerBonus = CoreManager.Instance.GetUserStatus(stype);
+        float viewerBonus = CoreManager.Instance.GetUserStatus(Common.UserStatusType.Like_Result_Bonus);
         int likeBonus = Mathf.CeilToInt (viewerCount * (viewerBonus * 0.01f));
         int finalLikeCount = originalLikeCount + likeBonus;
         int current = 0;

@@ -177,8 +177,7 @@ public class InGameSkillButton : InGameBase, IPointerDownHandler
 			float ratio = time_elapsed / duration;
 			if (_imgTimer != null)
 			{
-				float fillAmount = Mathf.Lerp(1.0f, 0.0f, ratio);
-				_imgTimer.fillAmount = fillAmount;
+				_imgTimer.fillAmount = Mathf.Lerp(1.0f, 0.0f, ratio);
 			}
 
 			yield return null;

@@ -201,12 +201,8 @@ public class JYCarController : ObjectPoolEntry
         if (_rigidbody == null) { return; }
         if (!MathUtility.IsInsideCircle(_transform.position, e.Position, e.Radius)) { return; }
 
-        float explosionForce = e.ExplosionForce;
-        float explosionUpwardModifier = e.ExplosionUpwardModifier;
-        ForceMode forceMode = ForceMode.VelocityChange;
-
         // VelocityChange ignores the wreck's mass, so light and heavy wrecks are thrown alike.
-        _rigidbody.AddExplosionForce(explosionForce, e.Position, e.Radius, explosionUpwardModifier, forceMode);
+        _rigidbody.AddExplosionForce(e.ExplosionForce, e.Position, e.Radius, e.ExplosionUpwardModifier, ForceMode.VelocityChange);
 
         // A further blast within range reapplies force but does not restart the 1.5 second timer.
         _explode = true;

@@ -291,8 +291,7 @@ public class LobbyMainMenu : MonoBehaviour
     private void UpdateVehicleShopFreeBubble()
     {
         //무료기회 아직 사용안한 상태
-        Common.UserBehaviourCheckType uBCType = Common.UserBehaviourCheckType.VehicleShop_FreeDraw;
-        bool done = CoreManager.Instance.IsDoneUserBehaviour(uBCType);
+        bool done = CoreManager.Instance.IsDoneUserBehaviour(Common.UserBehaviourCheckType.VehicleShop_FreeDraw);
 
         if (_vehicleShopFreeBubble != null)
         {

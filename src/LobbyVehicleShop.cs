@@ -564,13 +564,10 @@ public class LobbyVehicleShop : LobbyMenu
 		float destination = 0.0f;
 		float ratio = 0.0f;
 
-		int start = (int)Rarity.Common;
-		int end = (int)Rarity.Myth;
-
 		// Points are animated one after another, each waiting for the previous to arrive. Each
 		// point's x is the running sum of the width shares up to that rarity, so point i marks the
 		// right edge of that tier's segment.
-		for(int i = start; i <= end; ++i)
+		for(int i = (int)Rarity.Common; i <= (int)Rarity.Myth; ++i)
 		{
 			if(points.Count <= i)
 				break;

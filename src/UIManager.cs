@@ -522,9 +522,7 @@ public class UIManager : MonoBehaviour
     public void ToggleInGameBGM()
     {
         StringBuilder build = ResourceManager.Instance.StringBuilder;
-        bool on_off = MasterAudio.PlaylistsMuted;
-        
-        MasterAudio.PlaylistsMuted = on_off ? false : true;
+        MasterAudio.PlaylistsMuted = !MasterAudio.PlaylistsMuted;
         
         if(_txtInGameBGM != null && build != null){
             string value = MasterAudio.PlaylistsMuted ? "Off" : "On";
@@ -550,9 +548,7 @@ public class UIManager : MonoBehaviour
     public void ToggleInGameSFX()
     {
         StringBuilder build = ResourceManager.Instance.StringBuilder;
-        bool on_off = MasterAudio.MixerMuted;
-        
-        MasterAudio.MixerMuted = on_off ? false : true;
+        MasterAudio.MixerMuted = !MasterAudio.MixerMuted;
         
         if(_txtInGameSFX != null && build != null){
             string value = MasterAudio.MixerMuted ? "Off" : "On";
@@ -1571,8 +1567,7 @@ public class UIManager : MonoBehaviour
         
         // 배경 변경
         if(_ctrlBasecamp != null){
-            LobbyMenuType mt = LobbyMenuType.Garage;
-            yield return StartCoroutine(_ctrlBasecamp.RoomChangeProcess(mt));
+            yield return StartCoroutine(_ctrlBasecamp.RoomChangeProcess(LobbyMenuType.Garage));
         }
         
         SendMenuChangeEvent(LobbyMenuType.None, LobbyMenuType.Garage);
@@ -1641,8 +1636,7 @@ public class UIManager : MonoBehaviour
         
         // 배경 변경
         if(_ctrlBasecamp != null){
-            LobbyMenuType mt = LobbyMenuType.Garage;
-            yield return StartCoroutine(_ctrlBasecamp.RoomChangeProcess(mt));
+            yield return StartCoroutine(_ctrlBasecamp.RoomChangeProcess(LobbyMenuType.Garage));
         }
         
         // 메뉴 변경
@@ -1690,8 +1684,7 @@ public class UIManager : MonoBehaviour
         
         // 배경 변경
         if(_ctrlBasecamp != null){
-            LobbyMenuType mt = LobbyMenuType.Studio;
-            yield return StartCoroutine(_ctrlBasecamp.RoomChangeProcess(mt));
+            yield return StartCoroutine(_ctrlBasecamp.RoomChangeProcess(LobbyMenuType.Studio));
         }
         
         // 메뉴 변경
@@ -1734,8 +1727,7 @@ public class UIManager : MonoBehaviour
 
         // 배경 변경
         if(_ctrlBasecamp != null){
-            LobbyMenuType mt = LobbyMenuType.Delivery;
-            yield return StartCoroutine(_ctrlBasecamp.RoomChangeProcess(mt));
+            yield return StartCoroutine(_ctrlBasecamp.RoomChangeProcess(LobbyMenuType.Delivery));
         }
         
         // 메뉴 변경
@@ -1778,8 +1770,7 @@ public class UIManager : MonoBehaviour
 
         // 배경 변경
         if(_ctrlBasecamp != null){
-            LobbyMenuType mt = LobbyMenuType.VehicleShop;
-            yield return StartCoroutine(_ctrlBasecamp.RoomChangeProcess(mt));
+            yield return StartCoroutine(_ctrlBasecamp.RoomChangeProcess(LobbyMenuType.VehicleShop));
         }
         
         // 메뉴 변경
@@ -1909,8 +1900,7 @@ public class UIManager : MonoBehaviour
 
     private void OnEvent(EvntGameGetMapItem e)
     {
-        ItemType type = e.Type;
-        switch(type){
+        switch(e.Type){
         case ItemType.Viewer:
             CreateViewerParticle(e.Data.int_1, e.Data.int_2, e.Position);
             break;
